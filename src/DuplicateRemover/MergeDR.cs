@@ -1,0 +1,55 @@
+using System;
+using System.Windows.Forms;
+
+using PowerCollections;
+
+namespace DuplicateRemover {
+    static partial class MergeDR {
+        static bool m_bMergeLogBody;
+        public static string g_sLastMergeLog;
+
+        public static EMergeItemsResult MergeSimilars(
+            Redemption.RDOContactItem Item1,
+            Redemption.RDOContactItem Item2,
+            TSimilarContactsMergeOptions options) {
+            // Stays mirError when anything in the try block throws, so callers see a failure
+            // instead of an exception.
+            EMergeItemsResult nMergeItemsResult = EMergeItemsResult.mirError;
+
+            string sMergeLog = null;
+
+            Globals.Log.Assert(options != null, "MergeDR.MergeSimilars", "0");
+
+            g_sLastMergeLog = "";
+            m_nMergeLogLevel = JaldaRel.IO.Log.ELevel.Min;
+
+            try {
+                int nDstCP = Item1.InternetCodepage;
+                int nSrcCP = Item2.InternetCodepage;
+
+                Item1.InternetCodepage = 0; // to avoid throwing exception on cp conversion
+                Item2.InternetCodepage = 0;
+
+                // Conflicting fields are skipped, not overwritten; the merge log is produced here
+                // but not returned.
+                nMergeItemsResult = MergeContacts(
+                    Item1,
+                    Item2,
+                    EMergeItemsMode.MergeSkipConflicts,
+                    options,
+                    out sMergeLog
+                );
+
+                // Only the second contact's codepage is put back; the first keeps 0 after a
+                // successful merge. If MergeContacts throws, this line is skipped and both stay at
+                // 0.
+                Item2.InternetCodepage = nSrcCP;
+
+            } catch (Exception e) {
+                Globals.Log.Error("MergeDR.MergeSimilars", e);
+            }
+
+            return nMergeItemsResult;
+        }
+    }
+}
