@@ -215,6 +215,11 @@ namespace DuplicateRemover
 
 
                     case EPageMode.DupsRemoved:
+                        // Junk and similar contacts exist only in contact folders (FormWizard may search others).
+                        if( ! Globals.IsContactFolder( Wizard.fp.oFolder ) )
+                        {
+                            return EPageAction.RestartWizard;
+                        }
                         if( Wizard.fp.StatsJC_Found > 0)
                         {
                             return EPageAction.ViewJunks;
@@ -370,12 +375,18 @@ namespace DuplicateRemover
                 }
 
                 ButtonBase btnReviewAndMerge = m_wizard.GetWizardButton( wbReviewSearchResults );
+                if( btnReviewAndMerge != null )     // FormWizard has no buttons 200/201
+                {
                 btnReviewAndMerge.Visible = false;
                 btnReviewAndMerge.Enabled = false;
+                }
 
                 ButtonBase btnSkip   = m_wizard.GetWizardButton( wbSkip );
+                if( btnSkip != null )
+                {
                 btnSkip.Visible      = false;
                 btnSkip.Enabled      = false;
+                }
 
                 ButtonBase btnBack      = m_wizard.GetWizardButton( EWizardButton.wbBack );
                 ButtonBase btnBackVista = m_wizard.GetWizardButton( EWizardButton.wbBackVista );
@@ -453,7 +464,7 @@ namespace DuplicateRemover
             lblStats.Text               = lang["Stats_"       + PageMode.ToString()];
             // Outside review mode the hint and Next text use the plain keys. In review mode the
             // "RM" keys are used and the review button's caption is inserted into the hint.
-            if( ! IsReviewAndMergeAvailable )
+            if( ! IsReviewAndMergeAvailable  ||  btnReviewAndMerge == null )
             {
                 lblNextHint.Text        = lang["NextHint_"    + PageAction.ToString()]
                                              .Replace( "%NEXT%", lang["Next_" + PageAction.ToString()] );
@@ -478,10 +489,13 @@ namespace DuplicateRemover
             btnNext.AutoSize            = true;
 
             // Skip button
+            if( btnReviewAndMerge != null  &&  btnSkip != null )
+            {
             btnReviewAndMerge.Visible   = IsReviewAndMergeAvailable;
             btnReviewAndMerge.Enabled   = IsReviewAndMergeAvailable;
             btnSkip  .Visible           = IsReviewAndMergeAvailable;
             btnSkip  .Enabled           = IsReviewAndMergeAvailable;
+            }
             m_wizard.UpdateLayout();
 
             // The folder is refreshed last, and its errors are only logged, so a folder failure
@@ -555,6 +569,9 @@ namespace DuplicateRemover
             lblStat2_Similars1_countProcessed.Text  = ( Wizard.fp.StatsSC_cMerged + Wizard.fp.StatsSC_cDeleted ).ToString();
             lblStat2_Similars3_countFound.Text      = Wizard.fp.StatsSC_cFound.ToString();
 
+            // Junk and similar contacts exist only in contact folders (FormWizard may search others).
+            bool bContacts              = Globals.IsContactFolder( Wizard.fp.oFolder );
+
             // Stat visibility
             switch( GetPageMode( true ) )
             {
@@ -564,8 +581,8 @@ namespace DuplicateRemover
                     panStats.Location   = m_ptPanStatsLocation;
                     panStats_UpdateLayout(
                         EPageStat.DupsFound             , true, 
-                        EPageStat.JunksFound            , true, 
-                        EPageStat.PossibleSimilarsFound , true );
+                        EPageStat.JunksFound            , bContacts, 
+                        EPageStat.PossibleSimilarsFound , bContacts );
                     panStats2.Location  = new Point( Width * 2, Height * 2 );   // move stats2 out of sight
                     panStats2_UpdateLayout();
                     break;
@@ -582,8 +599,8 @@ namespace DuplicateRemover
                           ||  nDuplicatesDeleted == 0, 
                         EPageStat.DupsDeleted           , m_bShowZeroProcessedStats  ||  nDuplicatesDeleted > 0, 
                         EPageStat.DupsConflicts         , m_bShowConflicts  &&  nDuplicatesConflicts > 0, 
-                        EPageStat.JunksFound            , true, 
-                        EPageStat.PossibleSimilarsFound , true );
+                        EPageStat.JunksFound            , bContacts, 
+                        EPageStat.PossibleSimilarsFound , bContacts );
                     panStats2.Location  = new Point( Width * 2, Height * 2 );   // move stats2 out of sight
                     panStats2_UpdateLayout();
                     break;
@@ -1035,7 +1052,7 @@ namespace DuplicateRemover
             switch( eBtn )
             {
                 case EWizardButton.wbBack:
-                    ((FormWizard2)m_wizard).RestartWizard( false );
+                    Wizard.RestartWizard( m_wizard, false );
                     return true;
 
                 case EWizardButton.wbNext:
@@ -1173,7 +1190,7 @@ namespace DuplicateRemover
 
 
                 case EPageAction.RestartWizard:
-                    ((FormWizard2)m_wizard).RestartWizard( true );
+                    Wizard.RestartWizard( m_wizard, true );
                     return true;
 
                 default: 

@@ -244,7 +244,7 @@ namespace DuplicateRemover
                 Wizard.fp.eWizard   = EWizard.FormWizard;
                 Wizard.fp.RdoSession= m_rdoSession;
                 Wizard.fp.Bases     = m_Bases;
-                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(true), bDemoMode:true);
+                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(true), bReadOnly:true);
                 frm.ShowDialog(this);
                 Wizard.fp.RdoSession= null;
                 Wizard.fp.Bases     = null;
@@ -254,7 +254,7 @@ namespace DuplicateRemover
                 Wizard.fp.eWizard   = EWizard.FormWizard;
                 Wizard.fp.RdoSession= m_rdoSession;
                 Wizard.fp.Bases     = m_Bases;
-                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(), bDemoMode:false);
+                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(), bReadOnly:false);
                 frm.ShowDialog(this);
                 Wizard.fp.RdoSession= null;
                 Wizard.fp.Bases     = null;
@@ -264,7 +264,7 @@ namespace DuplicateRemover
                 Wizard.fp.eWizard   = EWizard.FormWizard2;
                 Wizard.fp.RdoSession= m_rdoSession;
                 Wizard.fp.Bases     = m_Bases;
-                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(true), bDemoMode:true);
+                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(true), bReadOnly:true);
                 frm.ShowDialog(this);
                 Wizard.fp.RdoSession= null;
                 Wizard.fp.Bases     = null;
@@ -274,7 +274,7 @@ namespace DuplicateRemover
                 Wizard.fp.eWizard   = EWizard.FormWizard2;
                 Wizard.fp.RdoSession= m_rdoSession;
                 Wizard.fp.Bases     = m_Bases;
-                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(), bDemoMode:false);
+                var frm = new FormEditJunks(JunkContact.Debug_GetDemoList(), bReadOnly:false);
                 frm.ShowDialog(this);
                 Wizard.fp.RdoSession= null;
                 Wizard.fp.Bases     = null;

@@ -155,8 +155,29 @@ namespace DuplicateRemover
 			this.tmrQuickStart.Enabled = false;
 		}
 
+		/// <summary>Runs a host command later, on this window's thread (tmrExecRibbonControl).</summary>
+		public void ExecRibbonControl(Action actCommand)
+		{
+			this.m_actExecRibbonControl = actCommand;
+			this.tmrExecRibbonControl.Interval = 1;
+			this.tmrExecRibbonControl.Enabled = true;
+		}
+		private Action m_actExecRibbonControl;
+
 		private void ExecRibbonControl_OnTimer(object sender, EventArgs e)
 {
+			this.tmrExecRibbonControl.Enabled = false;
+			Action actCommand = this.m_actExecRibbonControl;
+			this.m_actExecRibbonControl = null;
+			try
+			{
+				if (actCommand != null)
+					actCommand();
+			}
+			catch (System.Exception ex)
+			{
+				Globals.Log.Error(dbgMODULENAME + ".ExecRibbonControl_OnTimer", ex);
+			}
 		}
 
 		private void LorlaRel_InitCompleteDelayed_Tick(object sender, EventArgs ea)

@@ -55,7 +55,9 @@ namespace DuplicateRemover
 			this.AddWizardPage(new CtlWizardPageWelcome(this, "welcome") { Name = "pageWelcome", BorderStyle = BorderStyle.None });
 			this.AddWizardPage(new CtlWizardPageProgress(this, "progress") { Name = "pageProgress", BorderStyle = BorderStyle.None });
 			this.AddWizardPage(new CtlWizardPageFinish(this, "finish") { Name = "pageFinish", BorderStyle = BorderStyle.None });
-			this.AddWizardPage(new CtlWizardPageActions(this, "actions") { Name = "pageActions", BorderStyle = BorderStyle.None });
+			// "actions" is left out: nothing navigates to it and nothing says what it does (see README).
+			//this.AddWizardPage(new CtlWizardPageActions(this, "actions") { Name = "pageActions", BorderStyle = BorderStyle.None });
+			this.AddWizardPage(new CtlWizard2PageFreeVersionProcess(this, "freeversionprocess") { Name = "pageFreeVersionProcess", BorderStyle = BorderStyle.None });
 			this.AddWizardPage(new CtlWizardPageJunks(this, "junks") { Name = "pageJunks", BorderStyle = BorderStyle.None });
 			this.GetWizardButton(EWizardButton.wbDebug).Visible = Globals.Options.DebugButton;
 			// The activate button is visible only while GetRest() is nonzero.

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using PowerCollections;
-
 namespace DuplicateRemover {
     static partial class MergeDR {
         static bool m_bMergeLogBody;
