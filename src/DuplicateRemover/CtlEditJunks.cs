@@ -638,9 +638,7 @@ namespace DuplicateRemover
 				AutoFillValues(Row(m_nEditRow).jc, ar, m_arAutoFilled);
 				ar[m_nEditCol] = m_arEditSnap[m_nEditCol];
 				m_arAutoFilled[m_nEditCol] = false;
-				string sEdit = m_edit.Text;
 				SetValues(m_nEditRow, ar);
-				if (m_edit.Text != sEdit) m_edit.Text = sEdit;
 			}
 			catch (Exception ex) { Globals.Log.Error(dbgMODULENAME + ".m_edit_TextChanged", ex); }
 		}

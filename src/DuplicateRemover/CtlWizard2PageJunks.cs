@@ -89,16 +89,17 @@ namespace DuplicateRemover
 			return true;
 		}
 
-		/// <summary>Nothing marked: straight to the results; otherwise ask, check the licence, delete on "progress".</summary>
+		/// <summary>
+		/// Marked ones: ask, then delete them on "progress". Nothing marked, or the free version
+		/// (the purchase offer declined): on to the results without deleting.
+		/// </summary>
 		private void DeleteMarked()
 		{
 			int nMarked = MarkedCount();
-			if (nMarked > 0)
+			if (nMarked > 0 && CForms.ShowDeleteJunkWarning(false) != DialogResult.Yes)
+				return;
+			if (nMarked > 0 && CForms.ShowBuyFullVersion(BuyOnlineUtmSource, BuyOnlineUtmMedium, false, false))
 			{
-				if (CForms.ShowDeleteJunkWarning(false) != DialogResult.Yes)
-					return;
-				if (Globals.Lib.GetRest() != 0 && !CForms.ShowBuyFullVersion(BuyOnlineUtmSource, BuyOnlineUtmMedium, false, false))
-					return;
 				Wizard.fp.nMode = EWizardMode.JunkContacts;
 				Wizard.fp.Progress_nMode = EProgressMode.epmProcessing;
 				m_wizard.ShowNextPage("progress", true);

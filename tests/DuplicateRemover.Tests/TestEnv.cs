@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using JaldaRel.Licensing.Wrapper;
+using Redemption;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DuplicateRemover.Tests
+{
+	/// <summary>Shared set-up: the program's Globals over a fresh copy of the sample profile.</summary>
+	internal static class TestEnv
+	{
+		static readonly string s_dir = Path.Combine(Path.GetTempPath(), "drtests-" + Guid.NewGuid().ToString("N"));
+		static bool s_bInit;
+
+		/// <summary>Creates Globals once (settings in a temp folder); licence off.</summary>
+		public static void Init()
+		{
+			CLib4Team.Test_SetLicensed(false);
+			if (s_bInit) return;
+			Directory.CreateDirectory(s_dir);
+			Globals.Init(Path.Combine(s_dir, "Options.xml"));
+			s_bInit = true;
+		}
+
+		/// <summary>Opens a fresh copy of example/sample-profile.xml; ProfilePath is its data file.</summary>
+		public static RDOSession OpenSample(out string sProfilePath)
+		{
+			Init();
+			sProfilePath = Path.Combine(s_dir, Guid.NewGuid().ToString("N") + ".xml");
+			File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample-profile.xml"), sProfilePath);
+			RDOSession session = new RDOSession();
+			session.LogonFromFile(sProfilePath);
+			Globals.Sessions.AddSession(session);
+			return session;
+		}
+
+		/// <summary>A test's own call: the licensing stand-in answers licensed until the next Init.</summary>
+		public static void SetLicensed() { CLib4Team.Test_SetLicensed(true); }
+
+		/// <summary>Runs the message loop until the condition holds (false on time-out).</summary>
+		public static bool Pump(Func<bool> until, int nMaxMs = 15000)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(nMaxMs);
+			while (!until())
+			{
+				if (DateTime.Now > end) return false;
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			return true;
+		}
+
+		/// <summary>Number of items in the profile data file whose element text contains the value.</summary>
+		public static int CountInFile(string sProfilePath, string sValue)
+		{
+			string s = File.ReadAllText(sProfilePath);
+			int n = 0, i = 0;
+			while ((i = s.IndexOf(sValue, i, StringComparison.Ordinal)) >= 0) { n++; i += sValue.Length; }
+			return n;
+		}
+	}
+}
