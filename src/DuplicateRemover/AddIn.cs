@@ -32,6 +32,7 @@ namespace DuplicateRemover
 		{
 			m_session = session;
 			Globals.Init(sOptionsFilename);
+			Globals.Sessions.AddSession(session);
 			Wizard.RunWizardDone += Wizard_RunWizardDone;
 		}
 
@@ -61,7 +62,8 @@ namespace DuplicateRemover
 						Wizard.RunWizardEx(m_session, EWizardMode.Normal, EWizard.FormWizard2, null, null, rdoDefaultFolders.olFolderContacts);
 						break;
 					case "mergeselected":
-						Wizard.RunWizardEx(m_session, EWizardMode.SimilarContactsSel, EWizard.FormWizard2, selectedEntryIDs, null, rdoDefaultFolders.olFolderContacts);
+						// One group, no results page to return to: FormMergeSimilars closes the run itself with EWizard.FormWizard.
+						Wizard.RunWizardEx(m_session, EWizardMode.SimilarContactsSel, EWizard.FormWizard, selectedEntryIDs, null, rdoDefaultFolders.olFolderContacts);
 						break;
 					case "debug":
 						m_bDebugOpen = true;

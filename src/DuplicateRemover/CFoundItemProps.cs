@@ -171,7 +171,16 @@ namespace DuplicateRemover
 		private void Add(string key, string value, string note = null, bool bPhone = false)
 		{
 			if (!string.IsNullOrEmpty(value) && value.Trim().Length > 0)
-				m_lstProps.Add(new TPropValue(key, value.Trim(), note, bPhone));
+				m_lstProps.Add(new TPropValue(key, value.Trim(), LangNote(note), bPhone));
+		}
+
+		/// <summary>"(business 2)" -> Globals.Lang["LID_NOTE_BUSINESS_2"]; the English note when the language has none.</summary>
+		private static string LangNote(string note)
+		{
+			if (note == null) return null;
+			string k = "LID_NOTE_" + note.Trim('(', ')').Replace(' ', '_').Replace('/', '_').ToUpperInvariant();
+			string s = Globals.Lang[k];
+			return s == k ? note : s;
 		}
 
 		private static string Join(string sep, params string[] ar)

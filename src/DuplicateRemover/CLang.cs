@@ -51,8 +51,20 @@ namespace DuplicateRemover
 		public string LangID { get; private set; }
 		/// <summary>The file name exactly as given to Init.</summary>
 		public string Filename { get; private set; }
-		public bool DebugTexts { get; set; }
-		public EDumpForm DumpFormMode { get; set; }
+		private bool m_bDebugTexts;
+		private EDumpForm m_eDumpFormMode;
+		/// <summary>Marks localized texts (!text!). While this is Globals.Lang the value is kept in the settings.</summary>
+		public bool DebugTexts
+		{
+			get { return m_bDebugTexts; }
+			set { m_bDebugTexts = value; if (Globals.Options != null && ReferenceEquals(Globals.Lang, this)) Globals.Options.LangDebugTexts = value; }
+		}
+		/// <summary>Dump of each localized form. While this is Globals.Lang the value is kept in the settings.</summary>
+		public EDumpForm DumpFormMode
+		{
+			get { return m_eDumpFormMode; }
+			set { m_eDumpFormMode = value; if (Globals.Options != null && ReferenceEquals(Globals.Lang, this)) Globals.Options.LangDumpFormMode = value; }
+		}
 
 		#region Loading
 

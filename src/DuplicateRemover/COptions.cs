@@ -50,6 +50,9 @@ namespace DuplicateRemover
 		public string DebugFromName { get { return GetString("DebugFromName", ""); } set { SetValue("DebugFromName", value ?? ""); } }
 		public int Fetch_MaxSeconds { get { return GetInt("Fetch_MaxSeconds", 30); } set { SetInt("Fetch_MaxSeconds", value); } }
 		public string LangID { get { return GetString("LangID", "EN"); } set { SetValue("LangID", value ?? ""); } }
+		/// <summary>FormDebug's "Mark localized !texts!" and form dump of Globals.Lang, kept for the next start.</summary>
+		public bool LangDebugTexts { get { return GetBool("LangDebugTexts", false); } set { SetValue("LangDebugTexts", value ? "1" : "0"); } }
+		public CLang.EDumpForm LangDumpFormMode { get { return GetEnum("LangDumpFormMode", CLang.EDumpForm.dumpNull); } set { SetValue("LangDumpFormMode", value.ToString()); } }
 		/// <summary>Language file name without folder (the folder is Globals.AppPath).</summary>
 		public string LangFilename
 		{

@@ -1226,6 +1226,12 @@ namespace DuplicateRemover
       }
 
       DrawMode = DrawMode.OwnerDrawVariable;
+      if ( Type.GetType( "Mono.Runtime" ) != null ) // Mono pages and scrolls by ItemHeight: the tallest row keeps every row reachable
+      {
+        int cyMax = 1;
+        for ( int i = 0; i < Items.Count; i++ ) cyMax = Math.Max( cyMax, CalcItemHeight( i ) );
+        ItemHeight = Math.Min( 255, cyMax );
+      }
       SelectionMode = SelectionMode.One;
       EndUpdate();
       // The mouse may now be over a different row, so the hot item is recomputed from the cursor
@@ -2235,6 +2241,15 @@ namespace DuplicateRemover
         // be read through reflection, the item is only logged and is never painted.
         System.Reflection.FieldInfo oFI = bufferedGraphics.GetType().GetField( "targetLoc", System.Reflection.BindingFlags.NonPublic
                     | System.Reflection.BindingFlags.Instance );
+        if ( oFI == null ) // Mono: the buffer is drawn at its private "size" rectangle
+        {
+          oFI = bufferedGraphics.GetType().GetField( "size", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance );
+          Rectangle rcOld = (Rectangle)oFI.GetValue( bufferedGraphics );
+          oFI.SetValue( bufferedGraphics, new Rectangle( targetLoc, rcOld.Size ) );
+          bufferedGraphics.Render();
+          oFI.SetValue( bufferedGraphics, rcOld );
+          return;
+        }
         Point ptTargetLocOld = (Point)oFI.GetValue( bufferedGraphics );
         if ( targetLoc != ptTargetLocOld )
           oFI.SetValue( bufferedGraphics, targetLoc );

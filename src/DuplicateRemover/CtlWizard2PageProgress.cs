@@ -77,6 +77,7 @@ namespace DuplicateRemover
 			if (!bWizardClosing)
 			{
 				m_wizard.GetWizardButton(EWizardButton.wbNext).Enabled = true;
+				m_wizard.GetWizardButton(EWizardButton.wbCancel).Enabled = true;
 				if (m_propsCancel != null)
 					m_wizard.SetWizardButtonProps(EWizardButton.wbCancel, m_propsCancel);
 				m_propsCancel = null;
@@ -176,6 +177,7 @@ namespace DuplicateRemover
 			if (bOk && !Wizard.fp.Progress_bCancelling && Wizard.fp.sc.oFoundSimilars.Count >= 2)
 			{
 				Rectangle rcWizard = new Rectangle(m_wizard.Location, m_wizard.Size);
+				m_bBusy = false;	// the job is over: this window may close now
 				if (m_wizard is FormWizard2)
 					((FormWizard2)m_wizard).CloseWizard(false);
 				else if (m_wizard is FormWizard)

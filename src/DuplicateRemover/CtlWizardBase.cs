@@ -351,6 +351,10 @@ namespace DuplicateRemover
 				return;
 			int nGap = (int)(ButtonGap * m_fScale);
 			int nHeight = panBottom.ClientSize.Height;
+			// A localized text may be longer than the designer's: the button grows to show it.
+			foreach (Control c in panBottom.Controls)
+				if (c is ButtonBase && !c.AutoSize && !string.IsNullOrEmpty(c.Text))
+					c.Width = Math.Max(c.Width, TextRenderer.MeasureText(c.Text, c.Font).Width + (int)(12 * m_fScale));
 
 			int x = panBottom.ClientSize.Width - nGap;
 			foreach (WizardButton btn in new WizardButton[] { btnCancel, btnNext, btnBack })

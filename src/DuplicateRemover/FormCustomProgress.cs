@@ -154,11 +154,11 @@ namespace DuplicateRemover
 			{
 			case EWizardMode.SimilarContacts:
 			case EWizardMode.SimilarContactsSel:
-				return bProcessing ? "Merging similar contacts..." : "Searching for similar contacts...";
+				return bProcessing ? Txt("LID_PROGRESS_MERGING_SIMILARS", "Merging similar contacts...") : Txt("LID_PROGRESS_SEARCHING_SIMILARS", "Searching for similar contacts...");
 			case EWizardMode.JunkContacts:
-				return bProcessing ? "Saving junk contacts..." : "Searching for junk contacts...";
+				return bProcessing ? Txt("LID_PROGRESS_SAVING_JUNKS", "Saving junk contacts...") : Txt("LID_PROGRESS_SEARCHING_JUNKS", "Searching for junk contacts...");
 			default:
-				return bProcessing ? "Processing duplicates..." : "Searching for duplicates...";
+				return bProcessing ? Txt("LID_PROGRESS_PROCESSING_DUPS", "Processing duplicates...") : Txt("LID_PROGRESS_SEARCHING_DUPS", "Searching for duplicates...");
 			}
 		}
 
@@ -166,7 +166,14 @@ namespace DuplicateRemover
 		{
 			Wizard.fp.Progress_bCancelling = true;
 			btnCancel.Enabled = false;
-			lblAction.Text = "Cancelling...";
+			lblAction.Text = Txt("LID_PROGRESS_CANCELLING", "Cancelling...");
+		}
+
+		/// <summary>The text of the language file; sEnglish when it has none.</summary>
+		private static string Txt(string sKey, string sEnglish)
+		{
+			string s = Globals.Lang[sKey];
+			return s == sKey ? sEnglish : s;
 		}
 
 		private void btnCancel_Click(object sender, EventArgs e)

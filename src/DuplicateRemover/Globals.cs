@@ -36,7 +36,12 @@ namespace DuplicateRemover
 		public static CLang Lang
 		{
 			get { return m_lang ?? (m_lang = new CLang()); }
-			set { m_lang = value; }
+			set
+			{
+				m_lang = value;
+				// FormDebug's text marks and form dump are kept in the settings and go with the current language.
+				if (value != null && Options != null) { value.DebugTexts = Options.LangDebugTexts; value.DumpFormMode = Options.LangDumpFormMode; }
+			}
 		}
 
 		public static FormDummy frmDummy;
@@ -71,6 +76,7 @@ namespace DuplicateRemover
 					oLang = new CLang();
 			}
 			Lang = oLang;
+			CompareLib.ConfigLogEx((int)Options.LogLevel, Options.CL_ExtraLogLevel);
 
 			Lib = new CLorlaRel(LogFolder, Path.Combine(AppPath, "help"), Lang["LID_PRODUCT_NAME"]);
 			frmDummy = new FormDummy();
@@ -110,14 +116,19 @@ namespace DuplicateRemover
 			}
 		}
 
-		/// <summary>Folder of the DuplicateRemover assembly, without a trailing separator.</summary>
+		/// <summary>
+		/// Folder of the DuplicateRemover assembly, without a trailing separator. CodeBase, not Location:
+		/// a host may run a shadow copy, and the files beside the assembly stay in its original folder.
+		/// </summary>
 		public static string AppPath
 		{
 			get
 			{
 				try
 				{
-					string s = Path.GetDirectoryName(typeof(Globals).Assembly.Location);
+					string s = Path.GetDirectoryName(new Uri(typeof(Globals).Assembly.CodeBase).LocalPath);
+					if (string.IsNullOrEmpty(s) || !Directory.Exists(s))
+						s = Path.GetDirectoryName(typeof(Globals).Assembly.Location);
 					if (!string.IsNullOrEmpty(s))
 						return s.TrimEnd(Path.DirectorySeparatorChar);
 				}

@@ -27,7 +27,7 @@ namespace DuplicateRemover
         }
 
         /// <summary>True if removing one character from the longer string gives the shorter one (ignoring case).</summary>
-        private static bool StrOneMissChar(string s1, string s2)
+        internal static bool StrOneMissChar(string s1, string s2)
         {
             s1 = SafeString(s1); s2 = SafeString(s2);
             string sLong = s1.Length >= s2.Length ? s1 : s2, sShort = s1.Length >= s2.Length ? s2 : s1;

@@ -274,11 +274,12 @@ namespace DuplicateRemover
                 RDOContactItem c1 = Item1 as RDOContactItem, c2 = Item2 as RDOContactItem;
                 if (c1 == null || c2 == null)
                     return (eMode == EMergeItemsMode.DetectOnly) ? EMergeItemsResult.mirOK : EMergeItemsResult.mirNone;
-                int nSrcCP = Item2.InternetCodepage;
+                int nDstCP = Item1.InternetCodepage, nSrcCP = Item2.InternetCodepage;
                 Item1.InternetCodepage = 0; // as MergeSimilars: avoids exceptions on codepage conversion
                 Item2.InternetCodepage = 0;
                 nResult = MergeContacts(c1, c2, eMode, null, out sConflicts);
                 Item2.InternetCodepage = nSrcCP;
+                if (eMode == EMergeItemsMode.DetectOnly) Item1.InternetCodepage = nDstCP;   // DetectOnly leaves Item1 as it was
             } catch (Exception e) {
                 Globals.Log.Error("MergeDR.MergeItems", e);
                 nResult = EMergeItemsResult.mirError;

@@ -223,7 +223,7 @@ namespace DuplicateRemover
 										continue;
 									}
 								}
-								dup.Result = bMerged ? EFoundItemResult.Merged : EFoundItemResult.Deleted;
+								dup.Result = bMerged ? EFoundItemResult.Merged : fp.Debug_bLeaveDuplicates ? EFoundItemResult.Skipped : EFoundItemResult.Deleted;
 							}
 							finally
 							{

@@ -285,14 +285,6 @@ namespace DuplicateRemover
 					return s.Replace(" ", "");
 				}
 
-				private static bool OneMissChar(string s1, string s2)
-				{
-					if (s1.Length == 0 || s2.Length == 0 || Math.Abs(s1.Length - s2.Length) != 1) return false;
-					string sLong = s1.Length > s2.Length ? s1 : s2, sShort = s1.Length > s2.Length ? s2 : s1;
-					foreach (string d in Deletions(sLong, 0)) if (d == sShort) return true;
-					return false;
-				}
-
 				/// <summary>The strings with one character removed (none below nMinLen characters).</summary>
 				private static IEnumerable<string> Deletions(string s, int nMinLen)
 				{
@@ -378,8 +370,8 @@ namespace DuplicateRemover
 						if (fx == fy && lx == ly) r.Add("FirstName,LastName", "Same name");
 						else if (fx == ly && lx == fy) r.Add("FirstName,LastName", "First and last name swapped");
 						else if (NoSpace(fx + lx) == NoSpace(fy + ly) || NoSpace(fx + lx) == NoSpace(ly + fy)) r.Add("FirstName,LastName", "Full name in one field");
-						else if (fx == fy && fx.Length > 0 && OneMissChar(lx, ly)) r.Add("LastName", "One character missing in the last name");
-						else if (lx == ly && lx.Length > 0 && OneMissChar(fx, fy)) r.Add("FirstName", "One character missing in the first name");
+						else if (fx == fy && fx.Length > 0 && MergeDR.StrOneMissChar(lx, ly)) r.Add("LastName", "One character missing in the last name");
+						else if (lx == ly && lx.Length > 0 && MergeDR.StrOneMissChar(fx, fy)) r.Add("FirstName", "One character missing in the first name");
 						else bName = false;
 					}
 					List<string> ey = Emails(y), py = Phones(y);
@@ -392,7 +384,7 @@ namespace DuplicateRemover
 					if (!bNameX && !bNameY)
 					{
 						string cx = CompanyKey(x.CompanyName), cy = CompanyKey(y.CompanyName);
-						if (cx.Length > 0 && (cx == cy || OneMissChar(cx, cy)))
+						if (cx.Length > 0 && (cx == cy || MergeDR.StrOneMissChar(cx, cy)))
 						{
 							r.Add("CompanyName", Norm(x.CompanyName) == Norm(y.CompanyName) ? "Same company" : "Different spelling of the company");
 							bCompany = true;

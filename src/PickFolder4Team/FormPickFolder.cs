@@ -56,9 +56,10 @@ namespace PickFolder4Team
 			MinimizeBox = false;
 			MaximizeBox = false;
 
-			tvFolders = new TreeView { Dock = DockStyle.Fill, HideSelection = false };
-			btnOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Size = new Size(80, 26) };
-			btnCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Size = new Size(80, 26) };
+			Name = "FormPickFolder";
+			tvFolders = new TreeView { Name = "tvFolders", Dock = DockStyle.Fill, HideSelection = false };
+			btnOK = new Button { Name = "btnOK", Text = "OK", DialogResult = DialogResult.OK, Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Size = new Size(80, 26) };
+			btnCancel = new Button { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Right | AnchorStyles.Bottom, Size = new Size(80, 26) };
 			Panel panBottom = new Panel { Dock = DockStyle.Bottom, Height = 40 };
 			btnCancel.Location = new Point(panBottom.Width - 90, 7);
 			btnOK.Location = new Point(panBottom.Width - 176, 7);
@@ -73,6 +74,7 @@ namespace PickFolder4Team
 			tvFolders.NodeMouseDoubleClick += (s, e) => { if (IsPickable(e.Node)) { DialogResult = DialogResult.OK; } };
 			FormClosing += FormPickFolder_FormClosing;
 
+			DuplicateRemover.Globals.Lang.LocalizeForm(this);
 			FillTree(initial);
 			btnOK.Enabled = IsPickable(tvFolders.SelectedNode);
 		}

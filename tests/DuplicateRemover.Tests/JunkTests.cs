@@ -1,0 +1,263 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Redemption;
+using Xunit;
+
+namespace DuplicateRemover.Tests
+{
+	/// <summary>Issue 8: junk contacts found, reviewed by kind, edited and deleted through the wizard.</summary>
+	public class JunkTests : IDisposable
+	{
+		const BindingFlags NP = BindingFlags.NonPublic | BindingFlags.Instance;
+		string m_sPath;
+		CtlWizardBase m_w;
+		bool m_bWarn = true;
+		Exception m_ex;		// the first failure inside a dialog, rethrown by Rethrow()
+		System.Collections.Generic.List<Timer> m_lstTimers = new System.Collections.Generic.List<Timer>();
+
+		public JunkTests() { TestEnv.Init(); m_bWarn = Globals.Options.ShowDeleteJunkWarning; }
+
+		public void Dispose()
+		{
+			m_lstTimers.ForEach(t => t.Dispose());
+			foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f is FormEditJunks).ToList()) f.Close();
+			Globals.Options.ShowDeleteJunkWarning = m_bWarn;
+			if (m_w != null && !m_w.IsDisposed) { m_w.Close(); TestEnv.Pump(() => m_w.IsDisposed, 5000); }
+			Wizard.fp = new Wizard.TFP();
+			TestEnv.Init();
+		}
+
+		//*** helpers: the wizard as the add-in starts it, clicks, modal dialogs
+
+		/// <summary>AddIn "wizard" on a fresh sample copy, Start clicked: on the results page after the search.</summary>
+		void StartToResults()
+		{
+			RDOSession s = TestEnv.OpenSample(out m_sPath);
+			Assert.True(Wizard.RunWizardEx(s, EWizardMode.Normal, EWizard.FormWizard2, null, null, rdoDefaultFolders.olFolderContacts));
+			Assert.True(TestEnv.Pump(() => (m_w = (CtlWizardBase)Wizard.GetActiveWizardForm()) != null && m_w.Visible && Key() == "welcome"));
+			Click(EWizardButton.wbNext);
+			Assert.True(TestEnv.Pump(() => Key() == "done"));
+		}
+
+		/// <summary>Results page, Skip: the junks page.</summary>
+		void StartToJunks()
+		{
+			StartToResults();
+			Click((EWizardButton)EWizard2Button.wbSkip);
+			Assert.True(TestEnv.Pump(() => Key() == "junks"));
+		}
+
+		string Key() { return m_w.CurrentPage == null ? null : m_w.CurrentPage.Key; }
+
+		void Click(EWizardButton b) { ((Button)m_w.GetWizardButton(b)).PerformClick(); }
+
+		static T Find<T>(Control c, string sName) where T : Control { return (T)c.Controls.Find(sName, true).Single(); }
+
+		/// <summary>Runs act once a form of type T is shown (modal dialogs open inside the caller's click).</summary>
+		void When<T>(Action<T> act) where T : Form
+		{
+			Timer t = new Timer { Interval = 50 };
+			t.Tick += (s, e) =>
+			{
+				T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+				if (f == null) return;
+				t.Stop();
+				try { act(f); }
+				catch (Exception ex) { if (m_ex == null) m_ex = ex; Bail(); }
+			};
+			t.Start();
+			m_lstTimers.Add(t);
+		}
+
+		/// <summary>After a failure in a dialog: answers No/Cancel to (or closes) every dialog until none is left.</summary>
+		void Bail()
+		{
+			Timer t = new Timer { Interval = 100 };
+			t.Tick += (s, e) =>
+			{
+				Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible && x.Modal);
+				if (f == null) { t.Stop(); return; }
+				Button b = Descendants(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == DialogResult.No || x.Text == "No" || x.DialogResult == DialogResult.Cancel);
+				if (b != null) b.PerformClick(); else f.Close();
+			};
+			t.Start();
+			m_lstTimers.Add(t);
+		}
+
+		static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
+		{
+			foreach (Control k in c.Controls) { yield return k; foreach (Control d in Descendants(k)) yield return d; }
+		}
+
+		/// <summary>Clicks a kind's link on the junks page (null = "Review all"); act runs in FormEditJunks.</summary>
+		void ReviewJunks(int? nKind, Action<FormEditJunks, CtlEditJunks> act)
+		{
+			bool bSeen = false;
+			When<FormEditJunks>(f => { bSeen = true; act(f, Find<CtlEditJunks>(f, "lvJunks")); });
+			LinkLabel lnk = Find<LinkLabel>(m_w.CurrentPage, nKind.HasValue ? "lnkType" + nKind : "lnkAll");
+			typeof(LinkLabel).GetMethod("OnLinkClicked", NP).Invoke(lnk, new object[] { new LinkLabelLinkClickedEventArgs(lnk.Links[0]) });
+			Rethrow();
+			Assert.True(bSeen);
+		}
+
+		void Rethrow()
+		{
+			if (m_ex != null) throw new Exception("in a dialog: " + m_ex.Message, m_ex);
+		}
+
+		static int Row(CtlEditJunks lv, string sFirst) { return lv.Items.Cast<ListViewItem>().First(i => i.Text == sFirst).Index; }
+
+		/// <summary>Double-clicks the cell and types the text, committed as the form does (EndEdit).</summary>
+		static void EditCell(CtlEditJunks lv, int nRow, int nCol, string sText)
+		{
+			int x = lv.GetItemRect(nRow).Left + 4;
+			for (int n = 0; n < nCol; n++) x += lv.Columns[n].Width;
+			int y = lv.GetItemRect(nRow).Top + 3;
+			lv.Items[nRow].Selected = true;
+			typeof(ListView).GetMethod("OnMouseDoubleClick", NP).Invoke(lv, new object[] { new MouseEventArgs(MouseButtons.Left, 2, x, y, 0) });
+			Assert.True(lv.IsEditing());
+			lv.Parent.Controls.OfType<TextBox>().Single(t => t.Visible).Text = sText;
+			lv.EndEdit();
+		}
+
+		static void ClickIn(Form f, string sButton) { Find<Button>(f, sButton).PerformClick(); }
+
+		/// <summary>A mouse click (Undo/Redo are not selectable, so PerformClick ignores them).</summary>
+		static void MouseClick(Control c) { typeof(Control).GetMethod("OnClick", NP).Invoke(c, new object[] { EventArgs.Empty }); }
+
+		string DoneCount(string sStat)
+		{
+			Label lbl = Find<Label>(m_w.CurrentPage, "lblStat_Junks" + sStat + "_count");
+			return lbl.Visible ? lbl.Text : "(hidden)";
+		}
+
+		//*** one test per job
+
+		[Fact]
+		public void ResultsPage_CountsTheSampleJunks()
+		{
+			StartToResults();
+			Assert.Equal(5, Wizard.fp.StatsJC_Found);
+			Assert.Equal("5", DoneCount("Found"));
+		}
+
+		[Fact]
+		public void JunksPage_ShowsThemByKind()
+		{
+			StartToJunks();
+			// NameOnly, PhoneOnly, EmailOnly, OnlyOneOtherField, OtherPossibleJunk, EmptyJunk
+			string[] ar = Enumerable.Range(0, 6).Select(i => Find<Label>(m_w.CurrentPage, "lblCount" + i).Text).ToArray();
+			Assert.Equal(new[] { "1", "1", "1", "1", "0", "1" }, ar);
+			Assert.False(Find<LinkLabel>(m_w.CurrentPage, "lnkType4").Enabled);
+		}
+
+		[Fact]
+		public void FormEditJunks_ListsThem_EditUndoRedo()
+		{
+			StartToJunks();
+			ReviewJunks(null, (f, lv) =>
+			{
+				Assert.Equal(5, lv.Items.Count);
+				Assert.Equal(5, lv.Groups.Count);
+				Assert.True(lv.Items.Cast<ListViewItem>().All(i => i.Checked));
+				int n = Row(lv, "Kevin");
+				EditCell(lv, n, 3, "Acme Inc");
+				Assert.Equal("Acme Inc", lv.Items[n].SubItems[3].Text);
+				Assert.False(lv.Items[n].Checked);						// an edited contact is kept
+				Button btnUndo = Find<Button>(f, "btnUndo"), btnRedo = Find<Button>(f, "btnRedo");
+				Assert.True(btnUndo.Enabled);
+				MouseClick(btnUndo);
+				Assert.Equal("", lv.Items[n].SubItems[3].Text);
+				Assert.True(lv.Items[n].Checked);
+				Assert.True(btnRedo.Enabled);
+				MouseClick(btnRedo);
+				Assert.Equal("Acme Inc", lv.Items[n].SubItems[3].Text);
+				Assert.False(lv.Items[n].Checked);
+				MouseClick(btnUndo);
+				Assert.False(lv.HasAnyChanges());
+				ClickIn(f, "btnCancel");
+			});
+			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "Acme Inc"));
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void EditedJunk_IsSavedToTheProfile_OnlyWhenLicensed(bool bLicensed)
+		{
+			StartToJunks();
+			if (bLicensed) TestEnv.SetLicensed();		// after OpenSample (its Init sets it unlicensed)
+			bool bNote = false, bOffer = false;
+			ReviewJunks(0, (f, lv) =>
+			{
+				EditCell(lv, Row(lv, "Kevin"), 3, "Acme Inc");
+				When<FormMsgbox>(m => { bNote = true; ClickIn(m, "btnOK"); });
+				When<FormFreeVersionWarning>(m => { bOffer = true; ClickIn(m, "btnCancel"); });
+				((Button)f.GetWizardButton(EWizardButton.wbNext)).PerformClick();
+			});
+			Assert.True(TestEnv.Pump(() => Application.OpenForms.OfType<FormEditJunks>().Count() == 0));
+			Assert.Equal(bLicensed, bNote);
+			Assert.Equal(!bLicensed, bOffer);
+			Assert.Equal(bLicensed ? 1 : 0, TestEnv.CountInFile(m_sPath, "<CompanyName>Acme Inc</CompanyName>"));
+			Assert.Equal(bLicensed ? 1 : 0, Wizard.fp.StatsJC_Edited);
+			// Saved (licensed) or only unchecked (free version): Kevin is no longer marked for deletion.
+			Assert.False(Wizard.fp.oFoundJunks.Items.Single(j => j.FirstName == "Kevin").Marked4Delete);
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void MarkedJunks_AreDeletedAfterTheWarning_ResultsShowFoundEditedDeleted(bool bWarning)
+		{
+			StartToJunks();
+			TestEnv.SetLicensed();
+			Globals.Options.ShowDeleteJunkWarning = bWarning;
+			ReviewJunks(null, (f, lv) =>
+			{
+				EditCell(lv, Row(lv, "Kevin"), 3, "Acme Inc");
+				When<FormMsgbox>(m => ClickIn(m, "btnOK"));
+				((Button)f.GetWizardButton(EWizardButton.wbNext)).PerformClick();
+			});
+			Assert.True(TestEnv.Pump(() => Application.OpenForms.OfType<FormEditJunks>().Count() == 0));
+			Assert.Equal(1, TestEnv.CountInFile(m_sPath, "info@example.org"));
+			bool bAsked = false;
+			When<FormDeleteJunkWarning>(m => { bAsked = true; ClickIn(m, "btnYes"); });
+			Click(EWizardButton.wbNext);
+			Assert.True(TestEnv.Pump(() => Key() == "done"));
+			Rethrow();
+			Assert.Equal(bWarning, bAsked);
+			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "info@example.org"));
+			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "+1 555 0100"));
+			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "www.example.net"));
+			Assert.Equal(1, TestEnv.CountInFile(m_sPath, "<FirstName>Kevin</FirstName>"));
+			Assert.Equal(new[] { "5", "1", "4" }, new[] { DoneCount("Found"), DoneCount("Edited"), DoneCount("Deleted") });
+		}
+
+		//*** the junk rules
+
+		[Theory]
+		[InlineData("", "EmptyJunk")]
+		[InlineData("FirstName=  ", "EmptyJunk")]
+		[InlineData("FirstName=Kevin;LastName=Walker", "NameOnly")]
+		[InlineData("MobileTelephoneNumber=+1 555 0100;HomeFaxNumber=+1 555 0101", "PhoneOnly")]
+		[InlineData("Email1Address=info@example.org;Email3Address=x@example.org", "EmailOnly")]
+		[InlineData("BusinessHomePage=www.example.net", "OnlyOneOtherField")]
+		[InlineData("Body=met once", "OnlyOneOtherField")]
+		[InlineData("FirstName=Peter;LastName=Miller;CompanyName=Contoso", "OtherPossibleJunk")]
+		[InlineData("CompanyName=Contoso;JobTitle=Buyer", "OtherPossibleJunk")]
+		[InlineData("FirstName=Anna;Email1Address=anna@example.de", "NotJunk")]
+		[InlineData("FirstName=Peter;CompanyName=Contoso;HomeAddress=1 Main St", "NotJunk")]
+		[InlineData("FirstName=John;LastName=Smith;CompanyName=Contoso;Email1Address=j@contoso.com;BusinessTelephoneNumber=+1 206 555 0101", "NotJunk")]
+		public void JunkRules(string sProps, string sExpected)
+		{
+			RDOSession s = TestEnv.OpenSample(out m_sPath);
+			RDOContactItem c = (RDOContactItem)s.GetDefaultFolder(rdoDefaultFolders.olFolderContacts).Items.Add("IPM.Contact");
+			foreach (string sProp in sProps.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				typeof(RDOContactItem).GetProperty(sProp.Split('=')[0]).SetValue(c, sProp.Split('=')[1]);
+			Assert.Equal(sExpected, JunkContact.GetJunkType(c).ToString());
+		}
+	}
+}
