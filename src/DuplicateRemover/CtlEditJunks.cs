@@ -337,6 +337,9 @@ namespace DuplicateRemover
 					if (CForms.ShowDeleteJunkWarning(false) != DialogResult.Yes)
 					{
 						ice.NewValue = ice.CurrentValue;
+						// Mono's ListViewItem ignores NewValue: the old state goes back once the change is done.
+						bool bOld = (ice.CurrentValue == CheckState.Checked);
+						if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetChecked(nRow, bOld)));
 						return;
 					}
 					arNew = (string[])Row(nRow).arOrig.Clone();

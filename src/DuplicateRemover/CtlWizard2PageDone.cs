@@ -282,6 +282,8 @@ namespace DuplicateRemover
             EBuyOnlineUtmSource eSource;
             EBuyOnlineUtmMedium eMedium;
 
+            if( m_wizard is FormWizard ) { ((FormWizard) m_wizard).BuyOnlineWithUtm(); return; }   // the old wizard tags by its mode
+
             const bool bIgnoreCancell= true;
             // Cancellation is ignored so the purchase link is tagged with the step that actually
             // ran.

@@ -156,6 +156,13 @@ namespace DuplicateRemover
 			try
 			{
 				List<JunkContact> lst = peType.HasValue ? Wizard.fp.oFoundJunks.Restrict(peType.Value) : Wizard.fp.oFoundJunks.RestrictUprocessed();
+				// The editor's auto-fill reads the contact base of the folder's store: index it once (kept in the bases file).
+				if (Wizard.fp.Bases != null && Wizard.fp.oFolder != null)
+				{
+					Wizard.fp.Bases.SetCurrentDB(Wizard.fp.oFolder.StoreID);
+					if (Wizard.fp.Bases.db.IsEmpty() && Wizard.fp.Bases.db.Sync(Wizard.fp.oFolder.EntryID) == DialogResult.OK)
+						Wizard.fp.Bases.Save();
+				}
 				FormEditJunks frm = new FormEditJunks(lst, false);
 				frm.ShowDialog(m_wizard);
 				bool bCloseWizard = frm.CloseWizard;

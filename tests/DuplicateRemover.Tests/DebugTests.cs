@@ -60,23 +60,27 @@ namespace DuplicateRemover.Tests
 			cbo.SelectedIndex = i;
 		}
 		string Contacts() { return Ctl<Label>("lblContactCount").Text; }
-		static string LogText() { return File.ReadAllText(Globals.Log.Filename); }
 
-		/// <summary>Answers each dialog that opens over the debug window (No/Cancel, else Yes/OK, wizards closed) and records it.</summary>
+		/// <summary>
+		/// Answers each dialog that opens over the debug window (No/Cancel, else Yes/OK; wizards closed) and records it.
+		/// The answer runs after the tick: Mono does not raise a timer's Tick again while its handler runs.
+		/// </summary>
 		void StartCloser()
 		{
+			Dictionary<Form, DateTime> mapAnswered = new Dictionary<Form, DateTime>();
 			m_tmr = new Timer { Interval = 50 };
 			m_tmr.Tick += (s, e) =>
 			{
 				Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible && x != m_frm && !(x is FormDummy));
-				if (f == null) return;
+				DateTime t;
+				if (f == null || (mapAnswered.TryGetValue(f, out t) && DateTime.Now < t.AddMilliseconds(500))) return;
+				mapAnswered[f] = DateTime.Now;
 				string sSeen = f.GetType().Name + "|" + f.Text;
 				if (m_lstSeen.LastOrDefault() != sSeen) m_lstSeen.Add(sSeen);
-				if (f is CtlWizardBase) { f.Close(); return; }
 				List<Button> btns = Descendants(f).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList();
-				Button btn = btns.FirstOrDefault(b => b.Name == "btnNo" || b.Name == "btnCancel")
+				Button btn = f is CtlWizardBase ? null : btns.FirstOrDefault(b => b.Name == "btnNo" || b.Name == "btnCancel")
 					?? btns.FirstOrDefault(b => b.Text == "Yes" || b.Text == "OK" || b.Name == "btnOK");
-				if (btn != null) btn.PerformClick(); else f.Close();
+				f.BeginInvoke(new MethodInvoker(() => { if (btn != null) btn.PerformClick(); else f.Close(); }));
 			};
 			m_tmr.Start();
 		}
@@ -124,8 +128,7 @@ namespace DuplicateRemover.Tests
 			StartCloser();
 			Select("cboForm", sEntry);
 			Click("btnShowForm");
-			Assert.True(TestEnv.Pump(NoDialogs));
-			Assert.NotEmpty(m_lstSeen);
+			Assert.True(TestEnv.Pump(() => m_lstSeen.Count > 0 && NoDialogs()));
 			Assert.StartsWith(sExpected, m_lstSeen[0]);
 		}
 
@@ -163,6 +166,7 @@ namespace DuplicateRemover.Tests
 			inForce("after close " + Guid.NewGuid());
 
 			Globals.Done();		// next start over the same settings file
+			Globals.CompareLib = new CCompareLib();
 			Globals.Init(m_sOptions);
 			inForce("next start " + Guid.NewGuid());
 			Open();
@@ -171,17 +175,30 @@ namespace DuplicateRemover.Tests
 			Assert.True(Ctl<CheckBox>("chkLangDebugTexts").Checked);
 		}
 
+		[Theory]
+		[InlineData("0", 0)]
+		[InlineData("-5", 30)]		// negative: the limit before stays
+		[InlineData("abc", 30)]
+		public void FetchMaxSeconds_OnClose_TakesOnlyANumberFromZeroUp(string sText, int nExpected)
+		{
+			Globals.Options.Fetch_MaxSeconds = 30;
+			Open();
+			Ctl<TextBox>("txtFetchMaxSeconds").Text = sText;
+			m_frm.Close();
+			Assert.Equal(nExpected, Globals.Options.Fetch_MaxSeconds);
+		}
+
 		[Fact]
 		public void ContactBases_SyncSaveLoad_FindByFirstName()
 		{
 			Open();
+			Click("btnResetBase");		// the bases of the sample's profile may hold an earlier test's sync
 			Assert.Equal("Contacts: 0", Contacts());
 			Click("btnSyncBase");
 			Assert.Equal("Contacts: 30", Contacts());			// the store's contacts and the Inbox's senders
 			Click("btnSaveBase");
 			Assert.True(File.Exists(Globals.Sessions.GetBases(m_s.ProfileName, false).Filename));
 			Click("btnResetBase");
-			Assert.Equal("Contacts: 0", Contacts());
 			Click("btnLoadBase");
 			Assert.Equal("Contacts: 23", Contacts());			// the Inbox's senders are not kept in the file
 

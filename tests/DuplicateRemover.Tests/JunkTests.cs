@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -72,14 +71,17 @@ namespace DuplicateRemover.Tests
 			m_lstTimers.Add(t);
 		}
 
-		/// <summary>After a failure in a dialog: answers No/Cancel to (or closes) every dialog until none is left.</summary>
+		/// <summary>After a failure in a dialog: answers No/Cancel to (or closes) the open dialogs, one timer each
+		/// (a timer does not tick again while its own tick waits in a nested dialog).</summary>
 		void Bail()
 		{
 			Timer t = new Timer { Interval = 100 };
 			t.Tick += (s, e) =>
 			{
 				Form f = Application.OpenForms.Cast<Form>().LastOrDefault(x => x.Visible && x.Modal);
-				if (f == null) { t.Stop(); return; }
+				t.Stop();
+				if (f == null) return;
+				Bail();
 				Button b = Descendants(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == DialogResult.No || x.Text == "No" || x.DialogResult == DialogResult.Cancel);
 				if (b != null) b.PerformClick(); else f.Close();
 			};
@@ -113,7 +115,7 @@ namespace DuplicateRemover.Tests
 		/// <summary>Double-clicks the cell and types the text, committed as the form does (EndEdit).</summary>
 		static void EditCell(CtlEditJunks lv, int nRow, int nCol, string sText)
 		{
-			int x = lv.GetItemRect(nRow).Left + 4;
+			int x = lv.GetItemRect(nRow).Left + lv.Columns[nCol].Width / 2;
 			for (int n = 0; n < nCol; n++) x += lv.Columns[n].Width;
 			int y = lv.GetItemRect(nRow).Top + 3;
 			lv.Items[nRow].Selected = true;
@@ -234,6 +236,69 @@ namespace DuplicateRemover.Tests
 			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "www.example.net"));
 			Assert.Equal(1, TestEnv.CountInFile(m_sPath, "<FirstName>Kevin</FirstName>"));
 			Assert.Equal(new[] { "5", "1", "4" }, new[] { DoneCount("Found"), DoneCount("Edited"), DoneCount("Deleted") });
+		}
+
+		//*** rules the jobs rest on
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void CheckingAnEditedRow_AsksFirst_YesDropsTheEdits(bool bYes)
+		{
+			StartToJunks();
+			bool bAsked = false;
+			string sCompany = null;
+			bool bChecked = false;
+			ReviewJunks(0, (f, lv) =>
+			{
+				int n = Row(lv, "Kevin");
+				EditCell(lv, n, 3, "Acme Inc");
+				When<FormDeleteJunkWarning>(m => { bAsked = true; ClickIn(m, bYes ? "btnYes" : "btnNo"); });
+				lv.Items[n].Checked = true;
+				TestEnv.Pump(() => false, 300);
+				sCompany = lv.Items[n].SubItems[3].Text;
+				bChecked = lv.Items[n].Checked;
+				if (lv.HasAnyChanges()) lv.Undo();
+				ClickIn(f, "btnCancel");
+			});
+			Assert.True(bAsked);
+			Assert.Equal(bYes ? "" : "Acme Inc", sCompany);
+			Assert.Equal(bYes, bChecked);
+		}
+
+		[Fact]
+		public void EditingAName_FillsTheOtherFieldsFromTheContactBase()
+		{
+			StartToJunks();
+			string[] ar = null;
+			ReviewJunks(5, (f, lv) =>
+			{
+				EditCell(lv, 0, 0, "Laura");
+				ar = lv.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text).ToArray();
+				lv.Undo();
+				ClickIn(f, "btnCancel");
+			});
+			Assert.Equal(new[] { "Laura", "Chen", "laura.chen@fabrikam.com", "Fabrikam", "" }, ar);
+		}
+
+		[Fact]
+		public void DeleteMarked_KeepsUnmarked_SkipsContactsAlreadyGone()
+		{
+			RDOSession s = TestEnv.OpenSample(out m_sPath);
+			TestEnv.SetLicensed();
+			Wizard.fp = new Wizard.TFP { RdoSession = s, oFolder = s.GetDefaultFolder(rdoDefaultFolders.olFolderContacts) };
+			Assert.True(Wizard.DR.Init(Globals.ProfileTemplates.CreateFolderProfile(Wizard.fp.oFolder)));
+			Assert.True(Wizard.DR.Search(null));
+			JunkContact[] ar = Wizard.fp.oFoundJunks.Items.ToArray();
+			ar.Single(j => j.FirstName == "Kevin").Marked4Delete = false;
+			JunkContact jcGone = ar.Single(j => j.JunkType == EJunkContactType.PhoneOnly);
+			s.GetMessageFromID(jcGone.EntryID, jcGone.StoreID).Delete();
+			Assert.True(Wizard.JC.DeleteMarked(null));
+			Assert.Equal(3, Wizard.fp.StatsJC_Deleted);
+			Assert.True(jcGone.Processed);
+			Assert.Equal(1, TestEnv.CountInFile(m_sPath, "<FirstName>Kevin</FirstName>"));
+			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "info@example.org"));
+			Assert.False(Wizard.fp.oFoundJunks.IsAnyMarked4Delete());
 		}
 
 		//*** the junk rules

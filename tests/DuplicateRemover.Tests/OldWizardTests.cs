@@ -163,6 +163,17 @@ namespace DuplicateRemover.Tests
 		}
 
 		[Fact]
+		public void FinishBanner_TagsTheBuyLinkAsNonContactWizard()
+		{
+			FormWizard w = Search(StartOnInbox());
+			PictureBox pic = Find<PictureBox>(w.CurrentPage, "picBanner");
+			typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(pic, new object[] { EventArgs.Empty });
+			Assert.Contains("utm_source=noncontactwizard&", Globals.LastShellExecute);
+			Assert.EndsWith("utm_medium=noncontactwizard_button", Globals.LastShellExecute);
+		}
+
+		[Fact]
 		public void Licensed_Remove_LeavesOneMailOfEachGroup()
 		{
 			TestEnv.SetLicensed();
@@ -191,6 +202,18 @@ namespace DuplicateRemover.Tests
 			Assert.Equal("Personal Folders\\Inbox", Find<CtlFolder>(w.CurrentPage, "ctlFolder").FolderPath);
 			Assert.Equal(0, Wizard.fp.Stats.Duplicates);
 			Assert.Equal(3, Subjects("Team lunch on Friday"));
+		}
+
+		[Fact]
+		public void ContactsFolder_SkipAfterSearch_LeadsToTheJunkStep()
+		{
+			Assert.True(Wizard.RunWizardEx(m_s, EWizardMode.Normal, EWizard.FormWizard, null, null, rdoDefaultFolders.olFolderContacts));
+			FormWizard w = Search(WaitWizard<CtlWizardPageWelcome>());
+			Assert.Equal("7", Stat(w.CurrentPage, "DupsFound"));
+			Click(w, EWizardButton.wbNext);
+			Click(WaitWizard<CtlWizard2PageFreeVersionProcess>(), EWizardButton.wbNext);   // Skip
+			WaitWizard<CtlWizardPageJunks>();
+			Assert.Equal(EWizardMode.JunkContacts, Wizard.fp.nMode);
 		}
 
 		/// <summary>welcome -> Next -> finish in each modal mode; only ModalExceptFinish changes windows, the run goes on.</summary>

@@ -325,13 +325,16 @@ namespace DuplicateRemover.Tests
 		[Fact]
 		public void Search_LeavesOutGroupsDismissedInAnEarlierRun_UnlessAskedNotTo()
 		{
-			DRSearch(m_s.GetDefaultFolder(rdoDefaultFolders.olFolderContacts));
-			Wizard.fp.oFoundGroups.GetGroup(EntryStoreID.GetKey(Hex("0B"), m_s.Stores.DefaultStore.EntryID)).DismissGroup();   // John Smith x3
-			DRSearch(m_s.GetDefaultFolder(rdoDefaultFolders.olFolderContacts));
+			RDOFolder f = m_s.GetDefaultFolder(rdoDefaultFolders.olFolderContacts);
+			string sJohn = EntryStoreID.GetKey(Hex("0B"), m_s.Stores.DefaultStore.EntryID);   // John Smith x3
+			Assert.True(DRSearch(f));
+			Wizard.fp.oFoundGroups.GetGroup(sJohn).DismissGroup();
+			Assert.True(DRSearch(f));
 			Assert.Equal(3, Wizard.fp.Stats.Duplicates);
-			Assert.Equal(1, Wizard.fp.oFoundGroups.Count - Enumerable.Range(0, 4).Count(i => Wizard.fp.oFoundGroups[i].IsSelectable4Processing));
+			Assert.Equal(EFoundItemResult.Dismissed, Wizard.fp.oFoundGroups.GetGroup(sJohn).GetGroupResult());
+			Assert.False(Wizard.fp.oFoundGroups.GetGroup(sJohn).IsSelectable4Processing);
 			Wizard.fp = new Wizard.TFP { RdoSession = m_s, Debug_bDontSkipDimissed = true };
-			Assert.True(Wizard.DR.Init(Globals.ProfileTemplates.CreateFolderProfile(m_s.GetDefaultFolder(rdoDefaultFolders.olFolderContacts))));
+			Assert.True(Wizard.DR.Init(Globals.ProfileTemplates.CreateFolderProfile(f)));
 			Assert.True(Wizard.DR.Search(null));
 			Assert.Equal(5, Wizard.fp.Stats.Duplicates);
 		}
