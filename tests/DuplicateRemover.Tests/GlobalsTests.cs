@@ -173,7 +173,7 @@ namespace DuplicateRemover.Tests
 			Assert.Equal(DialogResult.No, CForms.ShowDeleteJunkWarning(false));
 			Rethrow();
 			Assert.Equal("braveBex Duplicate Remover", sCaption);
-			Assert.False(Application.OpenForms.Cast<Form>().Any(f => f is FormFreeVersionWarning || f is FormDeleteJunkWarning));
+			Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is FormFreeVersionWarning || f is FormDeleteJunkWarning);
 		}
 
 		[Fact]
@@ -274,7 +274,7 @@ namespace DuplicateRemover.Tests
 			Assert.Contains(CLang.GetAvailableLangs(Globals.AppPath), t => t.sLangID == sLangID);
 			string[] keys = { "LID_PRODUCT_NAME", "LID_TITLE", "LID_FREE_LIMITS_CAPTION", "LID_FREE_LIMITS_BODY", "LID_SAVE_DIRTY_JUNKS",
 				"LID_NEED_CONTACT_FOLDER", "LID_SELECT_SIMILAR_CONTACTS", "LID_PHONE_MOBILE", "LID_ADDRESS_HOME" };
-			Assert.Empty(keys.Where(k => l[k] == k));
+			Assert.DoesNotContain(keys, k => l[k] == k);
 		}
 
 		[Theory]
