@@ -473,6 +473,9 @@ namespace DuplicateRemover
 		{
 			base.OnLoad(e);
 			UpdateLayout();
+			// The Load handlers centre the window on its owner; unlike .NET, Mono does not keep it on the screen then.
+			Rectangle rcWork = Screen.FromControl(this).WorkingArea;
+			Location = new Point(Math.Max(rcWork.Left, Math.Min(Left, rcWork.Right - Width)), Math.Max(rcWork.Top, Math.Min(Top, rcWork.Bottom - Height)));
 		}
 
 		//*********************************************************************
