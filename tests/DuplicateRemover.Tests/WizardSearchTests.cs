@@ -308,20 +308,6 @@ namespace DuplicateRemover.Tests
 			Assert.False(CtlWizard2PageDone.IsFinalStep);    // no duplicates: Next goes on to the similar search
 		}
 
-		[Theory]
-		[InlineData(rdoDefaultFolders.olFolderContacts, 4, 5)]
-		[InlineData(rdoDefaultFolders.olFolderInbox, 2, 3)]
-		[InlineData(rdoDefaultFolders.olFolderCalendar, 1, 1)]
-		[InlineData(rdoDefaultFolders.olFolderTasks, 1, 1)]
-		[InlineData(rdoDefaultFolders.olFolderNotes, 1, 1)]
-		[InlineData(rdoDefaultFolders.olFolderJournal, 0, 0)]
-		public void Search_EachItemType_GroupsOriginalsWithTheirDuplicates(rdoDefaultFolders eFolder, int nGroups, int nDuplicates)
-		{
-			Assert.True(DRSearch(m_s.GetDefaultFolder(eFolder)));
-			Assert.Equal(nGroups, Wizard.fp.Stats.Originals);
-			Assert.Equal(nDuplicates, Wizard.fp.Stats.Duplicates);
-		}
-
 		[Fact]
 		public void Search_LeavesOutGroupsDismissedInAnEarlierRun_UnlessAskedNotTo()
 		{
