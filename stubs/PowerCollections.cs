@@ -70,8 +70,3 @@ namespace Wintellect.PowerCollections
 	}
 }
 
-// MergeDR.cs has a stray "using PowerCollections;": the namespace must exist. Nothing in it is used.
-namespace PowerCollections
-{
-	public static class NamespaceAnchor { }
-}
