@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using JaldaRel.Licensing.Wrapper;
+using Microsoft.Win32;
 using Redemption;
 using Xunit;
 
@@ -39,6 +40,27 @@ namespace DuplicateRemover.Tests
 
 		/// <summary>A test's own call: the licensing stand-in answers licensed until the next Init.</summary>
 		public static void SetLicensed() { CLib4Team.Test_SetLicensed(true); }
+
+		/// <summary>Closes the wizard windows left open, disconnects the add-in, forgets dismissed groups, resets the run.</summary>
+		public static void EndRun(AddIn addIn)
+		{
+			Form frm;
+			while ((frm = Wizard.GetActiveWizardForm()) != null)
+			{
+				frm.Close();
+				Pump(() => frm.IsDisposed || !frm.Visible, 3000);
+				if (!frm.IsDisposed && frm.Visible) break;
+			}
+			if (addIn != null)
+			{
+				string sOptions = Globals.Options.Filename;
+				addIn.OnDisconnection();
+				Globals.Init(sOptions);
+			}
+			Wizard.fp = new Wizard.TFP();
+			Registry.CurrentUser.DeleteSubKeyTree(CFoundGroup.REG_DISMISSED, false);
+			Init();
+		}
 
 		/// <summary>Runs the message loop until the condition holds (false on time-out).</summary>
 		public static bool Pump(Func<bool> until, int nMaxMs = 15000)

@@ -30,22 +30,7 @@ namespace DuplicateRemover.Tests
 
 		public void Dispose()
 		{
-			Form frm;
-			while ((frm = Wizard.GetActiveWizardForm()) != null)
-			{
-				frm.Close();
-				TestEnv.Pump(() => frm.IsDisposed || !frm.Visible, 3000);
-				if (!frm.IsDisposed && frm.Visible) break;
-			}
-			if (m_addIn != null)
-			{
-				string sOptions = Globals.Options.Filename;
-				m_addIn.OnDisconnection();
-				Globals.Init(sOptions);
-			}
-			Wizard.fp = new Wizard.TFP();
-			Registry.CurrentUser.DeleteSubKeyTree(CFoundGroup.REG_DISMISSED, false);
-			TestEnv.Init();
+			TestEnv.EndRun(m_addIn);
 		}
 
 		static string Hex(string s) { return ID.Substring(0, ID.Length - 2) + s; }
