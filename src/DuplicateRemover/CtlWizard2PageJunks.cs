@@ -90,14 +90,12 @@ namespace DuplicateRemover
 		}
 
 		/// <summary>
-		/// Marked ones: ask, then delete them on "progress". Nothing marked, or the free version
+		/// Marked ones: delete them on "progress". Nothing marked, or the free version
 		/// (the purchase offer declined): on to the results without deleting.
 		/// </summary>
 		private void DeleteMarked()
 		{
 			int nMarked = MarkedCount();
-			if (nMarked > 0 && CForms.ShowDeleteJunkWarning(false) != DialogResult.Yes)
-				return;
 			if (nMarked > 0 && CForms.ShowBuyFullVersion(BuyOnlineUtmSource, BuyOnlineUtmMedium, false, false))
 			{
 				Wizard.fp.nMode = EWizardMode.JunkContacts;

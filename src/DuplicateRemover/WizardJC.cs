@@ -115,8 +115,7 @@ namespace DuplicateRemover
 				}
 
 				/// <summary>
-				/// Deletes the unprocessed contacts of fp.oFoundJunks marked for delete (the caller has
-				/// asked through CForms.ShowDeleteJunkWarning). Returns false on an error.
+				/// Deletes the unprocessed contacts of fp.oFoundJunks marked for delete. Returns false on an error.
 				/// </summary>
 				public static bool DeleteMarked(IWizardProgress progress)
 				{

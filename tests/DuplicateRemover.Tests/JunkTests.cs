@@ -209,14 +209,12 @@ namespace DuplicateRemover.Tests
 			Assert.False(Wizard.fp.oFoundJunks.Items.Single(j => j.FirstName == "Kevin").Marked4Delete);
 		}
 
-		[Theory]
-		[InlineData(true)]
-		[InlineData(false)]
-		public void MarkedJunks_AreDeletedAfterTheWarning_ResultsShowFoundEditedDeleted(bool bWarning)
+		[Fact]
+		public void MarkedJunks_AreDeleted_ResultsShowFoundEditedDeleted()
 		{
 			StartToJunks();
 			TestEnv.SetLicensed();
-			Globals.Options.ShowDeleteJunkWarning = bWarning;
+			Globals.Options.ShowDeleteJunkWarning = true;
 			ReviewJunks(null, (f, lv) =>
 			{
 				EditCell(lv, Row(lv, "Kevin"), 3, "Acme Inc");
@@ -230,7 +228,7 @@ namespace DuplicateRemover.Tests
 			Click(EWizardButton.wbNext);
 			Assert.True(TestEnv.Pump(() => Key() == "done"));
 			Rethrow();
-			Assert.Equal(bWarning, bAsked);
+			Assert.False(bAsked);		// that warning is the edit window's, about one edited contact
 			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "info@example.org"));
 			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "+1 555 0100"));
 			Assert.Equal(0, TestEnv.CountInFile(m_sPath, "www.example.net"));

@@ -26,9 +26,8 @@ namespace DuplicateRemover.Tests
 		AddIn m_addIn;
 		Exception m_ex;
 		List<Timer> m_lstTimers = new List<Timer>();
-		bool m_bWarn;
 
-		public SimilarTests() { m_s = TestEnv.OpenSample(out m_sPath); Wizard.fp = new Wizard.TFP(); m_bWarn = Globals.Options.ShowDeleteJunkWarning; }
+		public SimilarTests() { m_s = TestEnv.OpenSample(out m_sPath); Wizard.fp = new Wizard.TFP(); }
 
 		public void Dispose()
 		{
@@ -38,7 +37,6 @@ namespace DuplicateRemover.Tests
 				if (f is FormMergeSimilars) ((FormMergeSimilars)f).Close(); else f.Close();
 				TestEnv.Pump(() => f.IsDisposed || !f.Visible, 3000);
 			}
-			Globals.Options.ShowDeleteJunkWarning = m_bWarn;
 			if (m_addIn != null)
 			{
 				string sOptions = Globals.Options.Filename;
@@ -90,7 +88,6 @@ namespace DuplicateRemover.Tests
 		/// </summary>
 		FormMergeSimilars StartToSimilars()
 		{
-			Globals.Options.ShowDeleteJunkWarning = false;
 			Assert.True(Wizard.RunWizardEx(m_s, EWizardMode.Normal, EWizard.FormWizard2, null, null, rdoDefaultFolders.olFolderContacts));
 			CtlWizardBase w = null;
 			Func<string> key = () => w.CurrentPage == null ? null : w.CurrentPage.Key;
@@ -148,6 +145,7 @@ namespace DuplicateRemover.Tests
 		public void SearchAfterJunks_ShowsTheSimilarGroupsOneByOne_SkipGoesToTheNext()
 		{
 			FormMergeSimilars frm = StartToSimilars();
+			int nErrors = TestEnv.CountInFile(Globals.Log.Filename, "ERROR");
 			List<string> lstSeen = new List<string>();
 			while (!frm.IsDisposed && frm.Visible)
 			{
@@ -157,6 +155,7 @@ namespace DuplicateRemover.Tests
 				Assert.True(lstSeen.Count <= s_arGroups.Length, "more groups than expected: " + string.Join(" / ", lstSeen));
 			}
 			Assert.Equal(s_arGroups, lstSeen.ToArray());
+			Assert.Equal(nErrors, TestEnv.CountInFile(Globals.Log.Filename, "ERROR"));	// the list box drew no row of a cleared group
 			Assert.True(Wizard.fp.sc.bSkippedSimilars);
 			CtlWizardBase w = null;
 			Assert.True(TestEnv.Pump(() => (w = Wizard.GetActiveWizardForm() as CtlWizardBase) != null && w.Visible && w.CurrentPage != null && w.CurrentPage.Key == "done"));
