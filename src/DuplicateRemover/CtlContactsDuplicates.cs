@@ -2730,8 +2730,8 @@ namespace DuplicateRemover
     }
     /// <summary>
     /// Runs before the ListBox handles the press. When the pressed row is cut off at the bottom,
-    /// selecting it would scroll the list, so TopIndex is restored to keep the control under the
-    /// mouse.
+    /// or (Mono) lies past as many rows as fit at ItemHeight, selecting it would scroll the list,
+    /// so TopIndex is restored to keep the control under the mouse.
     /// </summary>
     protected virtual void OnBeforeMouseDown(ref Message m)
     {
@@ -2741,7 +2741,7 @@ namespace DuplicateRemover
       if ( m_HotItem.IsIndexValid && m_HotItem.IsControlMouseOver && m.Msg == (int)WinApi.WM.LBUTTONDOWN && m_HotItem.index != SelectedIndex )
       {
         Rectangle rcItem = GetItemRectangle( m_HotItem.index );
-        if ( rcItem.Bottom > ClientRectangle.Bottom )
+        if ( rcItem.Bottom > ClientRectangle.Bottom || m_HotItem.index >= TopIndex + ClientSize.Height / Math.Max( 1, ItemHeight ) )
         {
           BeginUpdate();
           int iTop = TopIndex;

@@ -109,10 +109,10 @@ namespace DuplicateRemover.Tests
 			return (Rectangle)m.GetType().GetField(sPart).GetValue(m);
 		}
 
-		/// <summary>Scrolls row i into view and clicks (mouse move, down, up) on a part of it.</summary>
-		static void ClickRow(CtlContactsDuplicates lb, int i, string sPart)
+		/// <summary>Scrolls row i (or row nTop) to the top and clicks (mouse move, down, up) on a part of row i.</summary>
+		static void ClickRow(CtlContactsDuplicates lb, int i, string sPart, int nTop = -1)
 		{
-			lb.TopIndex = i;
+			lb.TopIndex = (nTop < 0 ? i : nTop);
 			lb.Refresh();
 			Rectangle rc = Part(lb, i, sPart);
 			Assert.True(rc.Width > 0 && lb.ClientRectangle.Contains(rc.Location), sPart + " of row " + i + " is not shown");
@@ -355,6 +355,20 @@ namespace DuplicateRemover.Tests
 				ClickRow(lb, 6, "rcDisplayTitleMax");
 				Assert.Contains("Marketing Director", shown);
 				Assert.Contains(((CFoundItemProps4Contact)Item(Rows(lb)[6]).CachedProps).GetDisplayProps(20, 5, false), p => p.Value == "Chief Marketing Officer");
+			});
+		}
+
+		[Fact]
+		public void FirstClickOnALowerRow_Acts_TheListStays()
+		{
+			StartAndSearch();
+			Review((f, lb) =>
+			{
+				bool bOpened = false;
+				WhenOpen<Form>(w => { bOpened = true; w.Close(); }, w => w.GetType() == typeof(Form));
+				ClickRow(lb, 3, "rcDisplayTitleMax", 0);		// the third John Smith, below two rows of his group
+				Assert.True(bOpened);
+				Assert.Equal(0, lb.TopIndex);
 			});
 		}
 
