@@ -50,6 +50,8 @@ namespace DuplicateRemover
 		private bool m_bApplying;			// programmatic check changes are not user actions
 		private bool m_bSizingColumns;
 		private bool m_bWasSelected;
+		private bool m_bDoubleClick;		// a double click on a cell edits it; the ListView's own check toggle is undone
+		private int m_nRevertRow = -1;		// Mono's ListViewItem ignores ItemCheckEventArgs.NewValue: this row's check goes back once set
 
 		private EditBox m_edit;
 		private int m_nEditRow = -1, m_nEditCol = -1;
@@ -320,10 +322,12 @@ namespace DuplicateRemover
 
 		/// <summary>
 		/// A user check of an edited row asks first (its edits are lost); the change is one undo step.
+		/// A double click on a cell changes no check.
 		/// </summary>
 		protected override void OnItemCheck(ItemCheckEventArgs ice)
 		{
 			base.OnItemCheck(ice);
+			m_nRevertRow = -1;
 			if (m_bApplying || ice.NewValue == ice.CurrentValue) return;
 			try
 			{
@@ -332,14 +336,14 @@ namespace DuplicateRemover
 				string[] ar = GetValues(nRow);
 				bool bNew = (ice.NewValue == CheckState.Checked);
 				string[] arNew = ar;
-				if (bNew && IsEdited(nRow, ar))
+				if (m_bDoubleClick || (bNew && IsEdited(nRow, ar)))
 				{
-					if (CForms.ShowDeleteJunkWarning(false) != DialogResult.Yes)
+					bool bYes = (!m_bDoubleClick && CForms.ShowDeleteJunkWarning(false) == DialogResult.Yes);
+					Focus();		// back from the dialog: F2 and a click on the selected row need the focus
+					if (!bYes)
 					{
 						ice.NewValue = ice.CurrentValue;
-						// Mono's ListViewItem ignores NewValue: the old state goes back once the change is done.
-						bool bOld = (ice.CurrentValue == CheckState.Checked);
-						if (IsHandleCreated) BeginInvoke((MethodInvoker)(() => SetChecked(nRow, bOld)));
+						m_nRevertRow = nRow;
 						return;
 					}
 					arNew = (string[])Row(nRow).arOrig.Clone();
@@ -348,6 +352,14 @@ namespace DuplicateRemover
 				PushUndo(new List<TRowChange>() { new TRowChange() { nRow = nRow, arOld = ar, arNew = arNew, bOldChecked = !bNew, bNewChecked = bNew } });
 			}
 			catch (Exception ex) { Globals.Log.Error(dbgMODULENAME + ".OnItemCheck", ex); }
+		}
+
+		protected override void OnItemChecked(ItemCheckedEventArgs e)
+		{
+			base.OnItemChecked(e);
+			if (e.Item.Index != m_nRevertRow) return;
+			m_nRevertRow = -1;
+			SetChecked(e.Item.Index, !e.Item.Checked);
 		}
 		#endregion
 
@@ -650,7 +662,15 @@ namespace DuplicateRemover
 		{
 			ListViewItem item = GetItemAt(e.X, e.Y);
 			m_bWasSelected = (item != null && item.Selected && Focused);
+			int nRow, nCol;
+			m_bDoubleClick = (e.Clicks > 1 && e.Button == MouseButtons.Left && !ReadOnly && CellAt(e.Location, out nRow, out nCol));
 			base.OnMouseDown(e);
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			m_bDoubleClick = false;
+			base.OnMouseUp(e);
 		}
 
 		protected override void OnMouseClick(MouseEventArgs e)
@@ -666,13 +686,18 @@ namespace DuplicateRemover
 			if (e.Button == MouseButtons.Left) EditAt(e.Location);
 		}
 
-		private void EditAt(Point pt)
+		private bool CellAt(Point pt, out int nRow, out int nCol)
 		{
 			ListViewItem item = GetItemAt(pt.X, pt.Y);
-			if (item == null) return;
-			int nCol = ColumnAt(item.Index, pt.X);
-			if (nCol < 0 || !CellRect(item.Index, nCol).Contains(pt)) return;		// e.g. the check box
-			BeginEdit(item.Index, nCol);
+			nRow = (item == null ? -1 : item.Index);
+			nCol = (item == null ? -1 : ColumnAt(nRow, pt.X));
+			return (nCol >= 0 && CellRect(nRow, nCol).Contains(pt));		// not e.g. the check box
+		}
+
+		private void EditAt(Point pt)
+		{
+			int nRow, nCol;
+			if (CellAt(pt, out nRow, out nCol)) BeginEdit(nRow, nCol);
 		}
 
 		protected override void OnKeyDown(KeyEventArgs e)

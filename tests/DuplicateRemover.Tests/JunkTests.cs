@@ -112,17 +112,33 @@ namespace DuplicateRemover.Tests
 
 		static int Row(CtlEditJunks lv, string sFirst) { return lv.Items.Cast<ListViewItem>().First(i => i.Text == sFirst).Index; }
 
-		/// <summary>Double-clicks the cell and types the text, committed as the form does (EndEdit).</summary>
+		/// <summary>
+		/// Double-clicks the cell (the second press reaches the list's item area, which toggles the check
+		/// there) and types the text, committed as the form does (EndEdit); null cancels as Escape does.
+		/// </summary>
 		static void EditCell(CtlEditJunks lv, int nRow, int nCol, string sText)
 		{
 			int x = lv.GetItemRect(nRow).Left + lv.Columns[nCol].Width / 2;
 			for (int n = 0; n < nCol; n++) x += lv.Columns[n].Width;
 			int y = lv.GetItemRect(nRow).Top + 3;
 			lv.Items[nRow].Selected = true;
+			Control items = (Control)typeof(ListView).GetField("item_control", NP).GetValue(lv);
+			Cursor.Position = lv.PointToScreen(new System.Drawing.Point(x, y));	// the list reads the press's place from the pointer
+			System.Drawing.Point pt = items.PointToClient(Cursor.Position);
+			foreach (string sMethod in new[] { "OnMouseDown", "OnMouseUp" })
+				typeof(Control).GetMethod(sMethod, NP).Invoke(items, new object[] { new MouseEventArgs(MouseButtons.Left, 2, pt.X, pt.Y, 0) });
 			typeof(ListView).GetMethod("OnMouseDoubleClick", NP).Invoke(lv, new object[] { new MouseEventArgs(MouseButtons.Left, 2, x, y, 0) });
 			Assert.True(lv.IsEditing());
-			lv.Parent.Controls.OfType<TextBox>().Single(t => t.Visible).Text = sText;
+			TextBox edit = lv.Parent.Controls.OfType<TextBox>().Single(t => t.Visible);
+			if (sText == null) { edit.Focus(); SendKey(edit, Keys.Escape); return; }
+			edit.Text = sText;
 			lv.EndEdit();
+		}
+
+		static void SendKey(Control c, Keys k)
+		{
+			Message m = Message.Create(c.Handle, 0x100, (IntPtr)(int)k, IntPtr.Zero);	// WM_KEYDOWN
+			typeof(Control).GetMethod("ProcessCmdKey", NP).Invoke(c, new object[] { m, k });
 		}
 
 		static void ClickIn(Form f, string sButton) { Find<Button>(f, sButton).PerformClick(); }
@@ -246,7 +262,7 @@ namespace DuplicateRemover.Tests
 			StartToJunks();
 			bool bAsked = false;
 			string sCompany = null;
-			bool bChecked = false;
+			bool bChecked = false, bFocused = false;
 			ReviewJunks(0, (f, lv) =>
 			{
 				int n = Row(lv, "Kevin");
@@ -256,12 +272,33 @@ namespace DuplicateRemover.Tests
 				TestEnv.Pump(() => false, 300);
 				sCompany = lv.Items[n].SubItems[3].Text;
 				bChecked = lv.Items[n].Checked;
+				bFocused = lv.Focused;		// F2 and a click on the selected row edit again at once
 				if (lv.HasAnyChanges()) lv.Undo();
 				ClickIn(f, "btnCancel");
 			});
 			Assert.True(bAsked);
 			Assert.Equal(bYes ? "" : "Acme Inc", sCompany);
 			Assert.Equal(bYes, bChecked);
+			Assert.True(bFocused);
+		}
+
+		[Fact]
+		public void DoubleClickEditCancelled_LeavesTheMark()
+		{
+			StartToJunks();
+			bool[] ar = null;
+			ReviewJunks(null, (f, lv) =>
+			{
+				int n = Row(lv, "Kevin");
+				lv.Items[n].Checked = false;		// kept
+				EditCell(lv, n, 3, null);
+				EditCell(lv, n + 1, 3, null);		// the next one stays marked
+				ar = new[] { lv.Items[n].Checked, lv.Items[n + 1].Checked, lv.IsEditing() };
+				lv.Undo();
+				ar = ar.Concat(new[] { lv.HasAnyChanges() }).ToArray();	// the one undo step was the uncheck
+				ClickIn(f, "btnCancel");
+			});
+			Assert.Equal(new[] { false, true, false, false }, ar);
 		}
 
 		[Fact]
