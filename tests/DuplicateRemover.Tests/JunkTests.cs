@@ -130,15 +130,14 @@ namespace DuplicateRemover.Tests
 			typeof(ListView).GetMethod("OnMouseDoubleClick", NP).Invoke(lv, new object[] { new MouseEventArgs(MouseButtons.Left, 2, x, y, 0) });
 			Assert.True(lv.IsEditing());
 			TextBox edit = lv.Parent.Controls.OfType<TextBox>().Single(t => t.Visible);
-			if (sText == null) { edit.Focus(); SendKey(edit, Keys.Escape); return; }
+			if (sText == null)
+			{
+				Message m = Message.Create(edit.Handle, 0x100, (IntPtr)(int)Keys.Escape, IntPtr.Zero);	// WM_KEYDOWN
+				typeof(Control).GetMethod("ProcessCmdKey", NP).Invoke(edit, new object[] { m, Keys.Escape });
+				return;
+			}
 			edit.Text = sText;
 			lv.EndEdit();
-		}
-
-		static void SendKey(Control c, Keys k)
-		{
-			Message m = Message.Create(c.Handle, 0x100, (IntPtr)(int)k, IntPtr.Zero);	// WM_KEYDOWN
-			typeof(Control).GetMethod("ProcessCmdKey", NP).Invoke(c, new object[] { m, k });
 		}
 
 		static void ClickIn(Form f, string sButton) { Find<Button>(f, sButton).PerformClick(); }
@@ -269,7 +268,6 @@ namespace DuplicateRemover.Tests
 				EditCell(lv, n, 3, "Acme Inc");
 				When<FormDeleteJunkWarning>(m => { bAsked = true; ClickIn(m, bYes ? "btnYes" : "btnNo"); });
 				lv.Items[n].Checked = true;
-				TestEnv.Pump(() => false, 300);
 				sCompany = lv.Items[n].SubItems[3].Text;
 				bChecked = lv.Items[n].Checked;
 				bFocused = lv.Focused;		// F2 and a click on the selected row edit again at once
@@ -293,9 +291,9 @@ namespace DuplicateRemover.Tests
 				lv.Items[n].Checked = false;		// kept
 				EditCell(lv, n, 3, null);
 				EditCell(lv, n + 1, 3, null);		// the next one stays marked
-				ar = new[] { lv.Items[n].Checked, lv.Items[n + 1].Checked, lv.IsEditing() };
+				ar = new[] { lv.Items[n].Checked, lv.Items[n + 1].Checked, lv.IsEditing(), true };
 				lv.Undo();
-				ar = ar.Concat(new[] { lv.HasAnyChanges() }).ToArray();	// the one undo step was the uncheck
+				ar[3] = lv.HasAnyChanges();		// the one undo step was the uncheck
 				ClickIn(f, "btnCancel");
 			});
 			Assert.Equal(new[] { false, true, false, false }, ar);
