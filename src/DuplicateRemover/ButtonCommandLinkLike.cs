@@ -198,8 +198,9 @@ namespace DuplicateRemover
             // the same factor.
             Rectangle oPathRect = new Rectangle(rc.Left + (int)(1 * oScalar.Width), rc.Top + (int)(1 * oScalar.Height), rc.Width - (int)(2 * oScalar.Width), rc.Height - (int)(2 * oScalar.Height));
             using (GraphicsPath path = CtlSimilarListBox.GetRoundedRect(oPathRect, 8 * oScalar.Width))
+            using (Pen pen = new Pen(clr, oScalar.Width))
             {
-                g.DrawPath(new Pen(clr, oScalar.Width), path);
+                g.DrawPath(pen, path);
             }
         }
     }

@@ -41,8 +41,8 @@ namespace DuplicateRemover
 				return DialogResult.Yes;
 			}
 			IWin32Window wndOwner = WinApi.GetActiveWin32Window(true);
-			FormDeleteJunkWarning frm = new FormDeleteJunkWarning();
-			return frm.ShowDialog(wndOwner);
+			using (FormDeleteJunkWarning frm = new FormDeleteJunkWarning())
+				return frm.ShowDialog(wndOwner);
 		}
 	}
 }

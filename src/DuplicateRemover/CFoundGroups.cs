@@ -496,18 +496,20 @@ namespace DuplicateRemover
 		public void RegLoadDismissedState(out int cDismissedGroups, out int cDismissedDuplicates)
 		{
 			string sProfileName = ((IRDOSession)Wizard.fp.RdoSession).ProfileName;
-			HashAlgorithm hash = new MD5CryptoServiceProvider();
-			cDismissedGroups = 0;
-			cDismissedDuplicates = 0;
-			for (int i = Count - 1; i >= 0; i--)
+			using (HashAlgorithm hash = new MD5CryptoServiceProvider())
 			{
-				CFoundGroup group = this[i];
-				int cDismissed = 0;
-				group.RegLoadDismissedState(hash, out cDismissed);
-				if (cDismissed > 0)
+				cDismissedGroups = 0;
+				cDismissedDuplicates = 0;
+				for (int i = Count - 1; i >= 0; i--)
 				{
-					cDismissedDuplicates += cDismissed;
-					cDismissedGroups++;
+					CFoundGroup group = this[i];
+					int cDismissed = 0;
+					group.RegLoadDismissedState(hash, out cDismissed);
+					if (cDismissed > 0)
+					{
+						cDismissedDuplicates += cDismissed;
+						cDismissedGroups++;
+					}
 				}
 			}
 		}

@@ -1231,8 +1231,8 @@ namespace DuplicateRemover
             {
                 if (nMaxSeconds < 0) nMaxSeconds = Globals.Options.Fetch_MaxSeconds;
                 IWin32Window dlgOwner = WinApi.GetActiveWin32Window(true);
-                FormContactBase frm = new FormContactBase(this, nMaxSeconds, sFirstFolderID);
-                dlgResult = frm.ShowDialog(dlgOwner);
+                using (FormContactBase frm = new FormContactBase(this, nMaxSeconds, sFirstFolderID))
+                    dlgResult = frm.ShowDialog(dlgOwner);
             }
             catch (Exception x)
             {
@@ -1345,6 +1345,8 @@ namespace DuplicateRemover
                     EnsureFolders(oFolders);
                     Globals.ReleaseCOM(oFolders, true);
                     oFolders = null;
+                    Globals.ReleaseCOM(oFolder, true);
+                    oFolder = null;
                     if (m_frmProgress != null && m_frmProgress.IsCancelled()) goto EXIT;
                     m_store.TreeSyncronized = true;
                 }
@@ -2056,6 +2058,7 @@ namespace DuplicateRemover
                 {
                     Globals.Log.Error(dbgMODULENAME + ".GetSMTPAddress", x);
                 }
+                Globals.ReleaseCOM(oae);
             }
             return sEmail;
         }//GetSMTPAddress()

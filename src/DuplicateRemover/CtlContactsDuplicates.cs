@@ -293,6 +293,7 @@ namespace DuplicateRemover
             {
               if ( m_bVisible )
                 Clear();
+              m_eType = EToolTipType.ItemResult;  // Clear reset it
               m_bVisible = true;
               m_rcOwner = m_lb.m_HotItem.GetControlRect( EListItemControl.ItemResult );
               m_tt.SetToolTip( m_lb, m_sToolTip );
@@ -309,6 +310,7 @@ namespace DuplicateRemover
             {
               if ( m_bVisible )
                 Clear();
+              m_eType = EToolTipType.Contact;     // Clear reset it
               m_bVisible = true;
               m_rcOwner = m_lb.m_HotItem.metrics.rcDetailsBounds;
               m_tt.SetToolTip( m_lb, m_sToolTip );
@@ -651,7 +653,7 @@ namespace DuplicateRemover
               }
               else if ( arMaxExceededColumns[1] < cxMinColumn )
               {
-                arMaxExceededColumns[1] = Math.Min( cxMinColumn, arMaxExceededColumns[0] );
+                arMaxExceededColumns[1] = Math.Min( cxMinColumn, arColumnWidths[1] );
                 arMaxExceededColumns[0] = cExceededTotal - arMaxExceededColumns[1];
               }
             }
@@ -736,7 +738,7 @@ namespace DuplicateRemover
         else
         {
           g.DrawImage( bmpPhoto, m.rcPhoto );
-          g.DrawRectangle( new Pen( Color.Gray ), m.rcPhotoBorder );
+          g.DrawRectangle( Pens.Gray, m.rcPhotoBorder );
         }
 
         // Name
@@ -2330,10 +2332,11 @@ namespace DuplicateRemover
       bool bDimm = !item.IsCheckboxesEnabled;
 
       // proper background
-      g.FillRectangle( new SolidBrush( BackColor ), im.rcBounds );
+      using ( SolidBrush brBack = new SolidBrush( BackColor ) )
+        g.FillRectangle( brBack, im.rcBounds );
 
       if ( bDimm )
-        g.FillRectangle( new SolidBrush( Color.LightGray ), im.rcBorder );
+        g.FillRectangle( Brushes.LightGray, im.rcBorder );
 
       g.DrawLine( BorderPen, im.rcBorder.Left, im.rcBorder.Top, im.rcBorder.Right - 1, im.rcBorder.Top );
       g.DrawLine( BorderPen, im.rcBorder.Left, im.rcBorder.Top + 1, im.rcBorder.Right - 1, im.rcBorder.Top + 1 );
@@ -2397,10 +2400,11 @@ namespace DuplicateRemover
       bool bLastItemInGroup = IsLastItemInGroup( index );
 
       // proper background
-      g.FillRectangle( new SolidBrush( BackColor ), im.rcBounds );
+      using ( SolidBrush brBack = new SolidBrush( BackColor ) )
+        g.FillRectangle( brBack, im.rcBounds );
 
       if ( bInvalidSelection )
-        g.FillRectangle( new SolidBrush( Color.LightGray ), im.rcBorder );
+        g.FillRectangle( Brushes.LightGray, im.rcBorder );
 
       if ( bSelected && dbgShowFocusRect )
         g.DrawRectangle( FocusPen, im.rcFocusRect );
@@ -2430,7 +2434,7 @@ namespace DuplicateRemover
       else
       {
         g.DrawImage( bmpPhoto, im.rcPhotoCustom );
-        g.DrawRectangle( new Pen( Color.Gray ), im.rcPhotoCustomBorder );
+        g.DrawRectangle( Pens.Gray, im.rcPhotoCustomBorder );
       }
 
       // display title
@@ -2637,7 +2641,8 @@ namespace DuplicateRemover
       try
       {
         g = Graphics.FromHdcInternal( hdc );
-        g.FillRectangle( new SolidBrush( BackColor ), rcRest );
+        using ( SolidBrush brBack = new SolidBrush( BackColor ) )
+          g.FillRectangle( brBack, rcRest );
       }
       catch ( Exception ex )
       {

@@ -274,13 +274,14 @@ namespace DuplicateRemover
 		public bool HasEditedChanges()
 		{
 			for (int n = 0; n < Items.Count; n++)
-				if (IsEdited(n, GetValues(n))) return true;
+				if (IsEdited(n, GetValues(n)) || Row(n).jc.Dirty) return true;
 			return false;
 		}
 
 		/// <summary>
 		/// Writes the check marks into JunkContact.Marked4Delete. Edited rows are written into their
 		/// JunkContact (Dirty = true) and returned when bSaveEdited; otherwise their edits are dropped.
+		/// A row still dirty from a save that failed counts as edited, so it is saved again.
 		/// The current state becomes the new unchanged state and the undo history is cleared.
 		/// </summary>
 		public List<JunkContact> ApplyChanges(bool bSaveEdited)
@@ -293,7 +294,7 @@ namespace DuplicateRemover
 				{
 					TRow row = Row(n);
 					string[] ar = GetValues(n);
-					if (IsEdited(n, ar))
+					if (IsEdited(n, ar) || row.jc.Dirty)
 					{
 						if (bSaveEdited)
 						{

@@ -630,7 +630,7 @@ namespace DuplicateRemover
                           ||  nDuplicatesDeleted == 0, 
                         EPageStat.DupsDeleted           , m_bShowZeroProcessedStats  ||  nDuplicatesDeleted > 0,
                         EPageStat.DupsConflicts         , m_bShowConflicts  &&  nDuplicatesConflicts > 0, 
-                        EPageStat.JunksFound            , Wizard.fp.StatsJC_Edited == 0 && Wizard.fp.Stats.Deleted == 0, 
+                        EPageStat.JunksFound            , Wizard.fp.StatsJC_Edited == 0 && Wizard.fp.StatsJC_Deleted == 0, 
                         EPageStat.JunksEdited           , m_bShowZeroProcessedStats  ||  Wizard.fp.StatsJC_Edited  > 0, 
                         EPageStat.JunksDeleted          , m_bShowZeroProcessedStats  ||  Wizard.fp.StatsJC_Deleted > 0  ||  Wizard.fp.StatsJC_Edited == 0,
                         EPageStat.PossibleSimilarsFound , false, 
@@ -1005,6 +1005,7 @@ namespace DuplicateRemover
         {
             FormDebugEditStats frmDialog        = new FormDebugEditStats();
             frmDialog.ShowDialog( m_wizard );
+            frmDialog.Dispose();
             // The page is rebuilt after the dialog, because stats may have been edited.
             InitPage();
         }
@@ -1107,6 +1108,7 @@ namespace DuplicateRemover
                 FormMergeContacts       frmDialog = new FormMergeContacts();
                 frmDialog.ShowDialog( m_wizard );
                 bMergedAll  = frmDialog.MergeAllScheduled;
+                frmDialog.Dispose();
             }
             catch( Exception ex )
             {

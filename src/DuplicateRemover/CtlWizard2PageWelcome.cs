@@ -226,6 +226,7 @@ namespace DuplicateRemover
 					}
 					else
 					{
+						Globals.ReleaseCOM(Wizard.fp.oFolder);	// as the pick dialog: the folder held before
 						Wizard.fp.oFolder = oActiveExplorerFolder;
 						m_profile_SetFolder(oActiveExplorerFolder);
 

@@ -588,6 +588,7 @@ namespace DuplicateRemover
             cboLastName.Text      = "";
             cboEmail.Text         = "";
             cboCompany.Text       = "";
+            cboPhone.Text         = "";
 
             // Clearing the texts and re-running Restrict rebuilds every suggestion list for the
             // current DB.

@@ -89,7 +89,10 @@ namespace DuplicateRemover
 							fmsForm = new FormMergeSimilars(this.FormMergeSimilars_rcWizard);
 							// Merge similars is modal unless the whole wizard runs modeless.
 							if (Wizard.fp.nModalMode != EWizardModalMode.wmmModeless)
+							{
 								fmsForm.ShowDialog(Wizard.fp.wndOwner);
+								fmsForm.Dispose();	// a closed modal form is not disposed by itself
+							}
 							else
 								fmsForm.Show();
 							break;
@@ -115,6 +118,7 @@ namespace DuplicateRemover
 									wizardForm.ShowDialog(Wizard.fp.wndOwner);
 								else
 									wizardForm.ShowDialog();
+								wizardForm.Dispose();
 							}
 							break;
 						}

@@ -346,7 +346,8 @@ partial class FormEditJunks : CtlWizardBase
 	}//end of OnWizardClosing()
 	private void OnOK()
 	{
-		ApplyAndSaveDirty();
+		if(!ApplyAndSaveDirty())
+			return;	//not saved: the form stays open with the edits
 		// Cleared before Close so that OnWizardClosing does not ask again to save changes that
 		// were just saved.
 		m_bClosingMsgbox = false;
@@ -365,9 +366,9 @@ partial class FormEditJunks : CtlWizardBase
 				// Setting e.Cancel keeps the form open and also skips the reactivation below.
 				case DialogResult.Cancel:	e.Cancel = true; break;
 				case DialogResult.No:		break;
-				case DialogResult.Yes:		ApplyAndSaveDirty(); break;
+				case DialogResult.Yes:		e.Cancel = !ApplyAndSaveDirty(); break;
 				// Any result other than Cancel or No is treated as Yes.
-				default: ApplyAndSaveDirty(); break;
+				default: e.Cancel = !ApplyAndSaveDirty(); break;
 			}//end of switch
 		}//end if
 
@@ -380,10 +381,11 @@ partial class FormEditJunks : CtlWizardBase
 		}//end if
 	}//end of OnCancel()
 
-	private void ApplyAndSaveDirty()
+	private bool ApplyAndSaveDirty()
 	{
 		// Next stays disabled while applying and saving so it cannot be clicked again. The finally
-		// block re-enables it even when an exception is logged.
+		// block re-enables it even when an exception is logged. Returns false when not all was saved.
+		bool bOK = false;
 		GetWizardButton(EWizardButton.wbNext).Enabled = false;
 		try
 		{
@@ -412,8 +414,10 @@ partial class FormEditJunks : CtlWizardBase
 				// ShowDialog blocks until the progress window closes. Its Run handler does the
 				// save using m_lstJunksToSave.
 				m_frmSaveProgress.ShowDialog(this);
+				m_frmSaveProgress.Dispose();
 				m_frmSaveProgress = null;
 			}//end if
+			bOK = (lstJunksForHBackup == null || !lstJunksForHBackup.Exists(jc => jc.Dirty));	//a junk that failed to save stays dirty
 		} catch(Exception xc){
 			Globals.Log.Error(MODULENAME + ".ApplyAndSaveDirty", xc);
 		}
@@ -421,6 +425,7 @@ partial class FormEditJunks : CtlWizardBase
 		{
 			GetWizardButton(EWizardButton.wbNext).Enabled = true;
 		}//end finally
+		return bOK;
 	}//end of ApplyAndSaveDirty()
 
 	private FormCustomProgress m_frmSaveProgress = null;  //progress bar window

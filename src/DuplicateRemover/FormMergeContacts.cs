@@ -829,6 +829,7 @@ namespace DuplicateRemover
                         }
                     };
                 frmProgress.ShowDialog(this);
+                frmProgress.Dispose();
                 // Processing strategy end
             }
             catch (Exception ex)

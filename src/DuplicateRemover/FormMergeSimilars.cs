@@ -377,6 +377,7 @@ namespace DuplicateRemover
 				m_progress = new FormCustomProgress(this, -1);
 				m_progress.Run += MergeGroup_OnRun;
 				m_progress.ShowDialog(this);
+				m_progress.Dispose();
 				m_progress = null;
 
 				if (Wizard.fp.Progress_nMode == EProgressMode.epmSearching)
@@ -442,6 +443,7 @@ namespace DuplicateRemover
 			{
 				FindNextGroup_Init();
 				if (!m_bError) m_progress.ShowDialog(this);
+				m_progress?.Dispose();
 				bResult = FindNextGroup_Done();
 			}
 			catch (Exception ex) { Globals.Log.Error(dbgMODULENAME + ".FindNextGroup", ex); m_bError = true; m_progress = null; Close(); }

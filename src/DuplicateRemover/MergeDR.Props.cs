@@ -277,9 +277,8 @@ namespace DuplicateRemover
                 int nDstCP = Item1.InternetCodepage, nSrcCP = Item2.InternetCodepage;
                 Item1.InternetCodepage = 0; // as MergeSimilars: avoids exceptions on codepage conversion
                 Item2.InternetCodepage = 0;
-                nResult = MergeContacts(c1, c2, eMode, null, out sConflicts);
-                Item2.InternetCodepage = nSrcCP;
-                if (eMode == EMergeItemsMode.DetectOnly) Item1.InternetCodepage = nDstCP;   // DetectOnly leaves Item1 as it was
+                try { nResult = MergeContacts(c1, c2, eMode, null, out sConflicts); }
+                finally { Item1.InternetCodepage = nDstCP; Item2.InternetCodepage = nSrcCP; }
             } catch (Exception e) {
                 Globals.Log.Error("MergeDR.MergeItems", e);
                 nResult = EMergeItemsResult.mirError;

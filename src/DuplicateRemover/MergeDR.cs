@@ -29,19 +29,19 @@ namespace DuplicateRemover {
                 Item2.InternetCodepage = 0;
 
                 // Conflicting fields are skipped, not overwritten; the merge log is produced here
-                // but not returned.
-                nMergeItemsResult = MergeContacts(
-                    Item1,
-                    Item2,
-                    EMergeItemsMode.MergeSkipConflicts,
-                    options,
-                    out sMergeLog
-                );
-
-                // Only the second contact's codepage is put back; the first keeps 0 after a
-                // successful merge. If MergeContacts throws, this line is skipped and both stay at
-                // 0.
-                Item2.InternetCodepage = nSrcCP;
+                // but not returned. Both codepages are put back, also when the merge throws.
+                try {
+                    nMergeItemsResult = MergeContacts(
+                        Item1,
+                        Item2,
+                        EMergeItemsMode.MergeSkipConflicts,
+                        options,
+                        out sMergeLog
+                    );
+                } finally {
+                    Item1.InternetCodepage = nDstCP;
+                    Item2.InternetCodepage = nSrcCP;
+                }
 
             } catch (Exception e) {
                 Globals.Log.Error("MergeDR.MergeSimilars", e);

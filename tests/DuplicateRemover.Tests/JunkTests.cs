@@ -281,6 +281,30 @@ namespace DuplicateRemover.Tests
 		}
 
 		[Fact]
+		public void EditedJunk_NotSaved_KeepsTheWindowOpen_NextSavesItAgain()
+		{
+			StartToJunks();
+			TestEnv.SetLicensed();
+			JunkContact jc = Wizard.fp.oFoundJunks.Items.Single(j => j.FirstName == "Kevin");
+			string sEntryID = jc.EntryID;
+			bool bChanges = false;
+			ReviewJunks(0, (f, lv) =>
+			{
+				EditCell(lv, Row(lv, "Kevin"), 3, "Acme Inc");
+				When<FormMsgbox>(m => ClickIn(m, "btnOK"));
+				jc.EntryID = "00" + sEntryID;		// the contact can't be opened: its save fails
+				((Button)f.GetWizardButton(EWizardButton.wbNext)).PerformClick();
+				bChanges = lv.HasAnyChanges();		// still to save (Cancel asks)
+				jc.EntryID = sEntryID;
+				When<FormMsgbox>(m => ClickIn(m, "btnOK"));
+				((Button)f.GetWizardButton(EWizardButton.wbNext)).PerformClick();
+			});
+			Assert.True(TestEnv.Pump(() => Application.OpenForms.OfType<FormEditJunks>().Count() == 0));
+			Assert.True(bChanges);
+			Assert.Equal(1, TestEnv.CountInFile(m_sPath, "<CompanyName>Acme Inc</CompanyName>"));		// the window stayed open for it
+		}
+
+		[Fact]
 		public void DoubleClickEditCancelled_LeavesTheMark()
 		{
 			StartToJunks();

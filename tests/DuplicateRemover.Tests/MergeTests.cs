@@ -237,6 +237,18 @@ namespace DuplicateRemover.Tests
 			Assert.Equal(sExpected, p.FirstName);
 		}
 
+		[Fact]
+		public void Merges_PutBothCodepagesBack()
+		{
+			RDOContactItem c1 = Make("LastName=Roe"), c2 = Make("LastName=Roe", "JobTitle=Clerk"), c3 = Make("LastName=Roe", "MiddleName=J");
+			c1.InternetCodepage = 1252;
+			c2.InternetCodepage = 65001;
+			Assert.Equal(EMergeItemsResult.mirOK, MergeDR.MergeSimilars(c1, c2, new TSimilarContactsMergeOptions()));
+			string sConflicts;
+			Assert.Equal(EMergeItemsResult.mirOK, Merge(c2, c3, EMergeItemsMode.Merge, out sConflicts));
+			Assert.Equal(new[] { 1252, 65001 }, new[] { c1.InternetCodepage, c2.InternetCodepage });
+		}
+
 		[Theory]
 		[InlineData("", "B", "B", false)]
 		[InlineData("   ", "B", "B", false)]
