@@ -77,21 +77,12 @@ namespace DuplicateRemover.Tests
 				mapAnswered[f] = DateTime.Now;
 				string sSeen = f.GetType().Name + "|" + f.Text;
 				if (m_lstSeen.LastOrDefault() != sSeen) m_lstSeen.Add(sSeen);
-				List<Button> btns = Descendants(f).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList();
+				List<Button> btns = TestEnv.Descendants(f).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList();
 				Button btn = f is CtlWizardBase ? null : btns.FirstOrDefault(b => b.Name == "btnNo" || b.Name == "btnCancel")
 					?? btns.FirstOrDefault(b => b.Text == "Yes" || b.Text == "OK" || b.Name == "btnOK");
 				f.BeginInvoke(new MethodInvoker(() => { if (btn != null) btn.PerformClick(); else f.Close(); }));
 			};
 			m_tmr.Start();
-		}
-
-		static IEnumerable<Control> Descendants(Control c)
-		{
-			foreach (Control x in c.Controls)
-			{
-				yield return x;
-				foreach (Control y in Descendants(x)) yield return y;
-			}
 		}
 
 		bool NoDialogs() { return !Application.OpenForms.Cast<Form>().Any(x => x.Visible && x != m_frm && !(x is FormDummy)); }

@@ -70,15 +70,6 @@ namespace DuplicateRemover.Tests
 
 		static T Find<T>(Control c, string sName) where T : Control { return (T)c.Controls.Find(sName, true).First(); }
 
-		static IEnumerable<Control> Descendants(Control c)
-		{
-			foreach (Control x in c.Controls)
-			{
-				yield return x;
-				foreach (Control y in Descendants(x)) yield return y;
-			}
-		}
-
 		static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
 		{
 			foreach (TreeNode n in nodes)
@@ -93,24 +84,14 @@ namespace DuplicateRemover.Tests
 		/// <summary>Visible texts of the window that are language keys or unreplaced placeholders.</summary>
 		static List<string> RawKeys(Form f)
 		{
-			return new[] { f.Text }.Concat(Descendants(f).Where(c => c.Visible).Select(c => c.Text))
+			return new[] { f.Text }.Concat(TestEnv.Descendants(f).Where(c => c.Visible).Select(c => c.Text))
 				.Where(s => !string.IsNullOrEmpty(s) && s_rxKey.IsMatch(s.Trim())).ToList();
 		}
 
 		/// <summary>Runs act once a form of type T is shown (a modal dialog opens inside the caller's call).</summary>
 		void When<T>(Action<T> act) where T : Form
 		{
-			Timer t = new Timer { Interval = 50 };
-			t.Tick += (s, e) =>
-			{
-				T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-				if (f == null) return;
-				t.Stop();
-				try { act(f); }
-				catch (Exception ex) { if (m_ex == null) m_ex = ex; f.Close(); }
-			};
-			t.Start();
-			m_lstTimers.Add(t);
+			TestEnv.When<T>(m_lstTimers, act, null, (ex, f) => { if (m_ex == null) m_ex = ex; f.Close(); });
 		}
 
 		void Rethrow() { if (m_ex != null) throw new Exception("in a dialog: " + m_ex.Message, m_ex); }

@@ -58,17 +58,7 @@ namespace DuplicateRemover.Tests
 		/// <summary>Runs act once a form of type T is shown (modal dialogs open inside the caller's click).</summary>
 		void When<T>(Action<T> act) where T : Form
 		{
-			Timer t = new Timer { Interval = 50 };
-			t.Tick += (s, e) =>
-			{
-				T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-				if (f == null) return;
-				t.Stop();
-				try { act(f); }
-				catch (Exception ex) { if (m_ex == null) m_ex = ex; Bail(); }
-			};
-			t.Start();
-			m_lstTimers.Add(t);
+			TestEnv.When<T>(m_lstTimers, act, null, (ex, f) => { if (m_ex == null) m_ex = ex; Bail(); });
 		}
 
 		/// <summary>After a failure in a dialog: answers No/Cancel to (or closes) the open dialogs, one timer each
@@ -82,16 +72,11 @@ namespace DuplicateRemover.Tests
 				t.Stop();
 				if (f == null) return;
 				Bail();
-				Button b = Descendants(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == DialogResult.No || x.Text == "No" || x.DialogResult == DialogResult.Cancel);
+				Button b = TestEnv.Descendants(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == DialogResult.No || x.Text == "No" || x.DialogResult == DialogResult.Cancel);
 				if (b != null) b.PerformClick(); else f.Close();
 			};
 			t.Start();
 			m_lstTimers.Add(t);
-		}
-
-		static System.Collections.Generic.IEnumerable<Control> Descendants(Control c)
-		{
-			foreach (Control k in c.Controls) { yield return k; foreach (Control d in Descendants(k)) yield return d; }
 		}
 
 		/// <summary>Clicks a kind's link on the junks page (null = "Review all"); act runs in FormEditJunks.</summary>

@@ -83,16 +83,6 @@ namespace DuplicateRemover.Tests
 			return Find<Label>(page, "lblStat_" + sName + "_count").Text;
 		}
 
-		static TreeNode FindNode(TreeNodeCollection nodes, string sText)
-		{
-			foreach (TreeNode n in nodes)
-			{
-				if (n.Text == sText) return n;
-				TreeNode r = FindNode(n.Nodes, sText);
-				if (r != null) return r;
-			}
-			return null;
-		}
 
 		/// <summary>Welcome -> Next -> finish (the search).</summary>
 		static FormWizard Search(FormWizard w)
@@ -124,7 +114,7 @@ namespace DuplicateRemover.Tests
 				if (f == null) return;
 				m_tmr.Stop();
 				TreeView tv = f.Controls.OfType<TreeView>().Single();
-				tv.SelectedNode = FindNode(tv.Nodes, "Inbox");
+				tv.SelectedNode = TestEnv.FindNode(tv.Nodes, "Inbox");
 				((Button)f.AcceptButton).PerformClick();
 			};
 			m_tmr.Start();

@@ -77,16 +77,7 @@ namespace DuplicateRemover.Tests
 		/// <summary>Runs act on the first visible form that matches once it opens (e.g. a modal dialog).</summary>
 		void WhenOpen<T>(Action<T> act, Func<Form, bool> match = null) where T : Form
 		{
-			Timer t = new Timer { Interval = 50 };
-			m_lstTimers.Add(t);
-			t.Tick += (s, e) =>
-			{
-				T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && (match == null || match(x)));
-				if (f == null) return;
-				t.Stop();
-				act(f);
-			};
-			t.Start();
+			TestEnv.When(m_lstTimers, act, match);
 		}
 
 		/// <summary>Answers the next message box with the button of that text.</summary>

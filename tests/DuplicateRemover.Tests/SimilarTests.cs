@@ -63,17 +63,7 @@ namespace DuplicateRemover.Tests
 		/// <summary>Runs act on the first visible form that matches, once it opens (modal dialogs open inside a click).</summary>
 		void When(Func<Form, bool> match, Action<Form> act)
 		{
-			Timer t = new Timer { Interval = 50 };
-			t.Tick += (s, e) =>
-			{
-				Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Visible && match(x));
-				if (f == null) return;
-				t.Stop();
-				try { act(f); }
-				catch (Exception ex) { if (m_ex == null) m_ex = ex; f.Close(); }
-			};
-			t.Start();
-			m_lstTimers.Add(t);
+			TestEnv.When<Form>(m_lstTimers, act, match, (ex, f) => { if (m_ex == null) m_ex = ex; f.Close(); });
 		}
 
 		/// <summary>Answers the next message box with the button of this text.</summary>

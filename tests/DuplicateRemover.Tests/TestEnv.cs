@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using JaldaRel.Licensing.Wrapper;
 using Microsoft.Win32;
@@ -73,6 +75,50 @@ namespace DuplicateRemover.Tests
 				System.Threading.Thread.Sleep(10);
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Runs act on the first visible T that matches, once it opens (a modal dialog opens inside the caller's click).
+		/// With onFail, an exception in act goes there with the form. The timer goes into lstTimers for the test's
+		/// Dispose; without a list it is disposed once it has run.
+		/// </summary>
+		public static void When<T>(List<Timer> lstTimers, Action<T> act, Func<Form, bool> match = null, Action<Exception, T> onFail = null) where T : Form
+		{
+			Timer t = new Timer { Interval = 50 };
+			if (lstTimers != null) lstTimers.Add(t);
+			t.Tick += (s, e) =>
+			{
+				T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible && (match == null || match(x)));
+				if (f == null) return;
+				t.Stop();
+				if (lstTimers == null) t.Dispose();
+				if (onFail == null) { act(f); return; }
+				try { act(f); }
+				catch (Exception ex) { onFail(ex, f); }
+			};
+			t.Start();
+		}
+
+		/// <summary>All controls below c, depth first.</summary>
+		public static IEnumerable<Control> Descendants(Control c)
+		{
+			foreach (Control x in c.Controls)
+			{
+				yield return x;
+				foreach (Control y in Descendants(x)) yield return y;
+			}
+		}
+
+		/// <summary>The first node below nodes with this text, depth first (null: none).</summary>
+		public static TreeNode FindNode(TreeNodeCollection nodes, string sText)
+		{
+			foreach (TreeNode n in nodes)
+			{
+				if (n.Text == sText) return n;
+				TreeNode r = FindNode(n.Nodes, sText);
+				if (r != null) return r;
+			}
+			return null;
 		}
 
 		/// <summary>Number of items in the profile data file whose element text contains the value.</summary>

@@ -83,27 +83,9 @@ namespace DuplicateRemover.Tests
 		/// <summary>Runs act on the first visible T once it opens (e.g. a modal dialog).</summary>
 		static void WhenOpen<T>(Action<T> act) where T : Form
 		{
-			Timer t = new Timer { Interval = 50 };
-			t.Tick += (s, e) =>
-			{
-				T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-				if (f == null) return;
-				t.Stop(); t.Dispose();
-				act(f);
-			};
-			t.Start();
+			TestEnv.When(null, act);
 		}
 
-		static TreeNode FindNode(TreeNodeCollection nodes, string sText)
-		{
-			foreach (TreeNode n in nodes)
-			{
-				if (n.Text == sText) return n;
-				TreeNode r = FindNode(n.Nodes, sText);
-				if (r != null) return r;
-			}
-			return null;
-		}
 
 		//*** issue 4: jobs
 
@@ -123,7 +105,7 @@ namespace DuplicateRemover.Tests
 			bool bPicked = false;
 			WhenOpen<PickFolder4Team.FormPickFolder>(f =>
 			{
-				f.Controls.OfType<TreeView>().Single().SelectedNode = FindNode(f.Controls.OfType<TreeView>().Single().Nodes, "Business Contacts");
+				f.Controls.OfType<TreeView>().Single().SelectedNode = TestEnv.FindNode(f.Controls.OfType<TreeView>().Single().Nodes, "Business Contacts");
 				((Button)f.AcceptButton).PerformClick();
 				bPicked = true;
 			});
