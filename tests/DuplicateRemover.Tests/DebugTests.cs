@@ -9,7 +9,7 @@ using Xunit;
 
 namespace DuplicateRemover.Tests
 {
-	/// <summary>Issue 11: the debug window (add-in command "debug") and its form list, options, contact bases, language.</summary>
+	/// <summary>The debug window (add-in command "debug") and its form list, options, contact bases, language.</summary>
 	public class DebugTests : IDisposable
 	{
 		readonly RDOSession m_s;

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace DuplicateRemover.Tests
 {
-	/// <summary>Issue 3: languages, options, log, folder picker, licence dialogs, LinkLabel_SetLink.</summary>
+	/// <summary>Languages, options, log, folder picker, licence dialogs, LinkLabel_SetLink.</summary>
 	public class GlobalsTests : IDisposable
 	{
 		const BindingFlags NP = BindingFlags.NonPublic | BindingFlags.Instance;

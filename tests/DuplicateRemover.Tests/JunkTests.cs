@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DuplicateRemover.Tests
 {
-	/// <summary>Issue 8: junk contacts found, reviewed by kind, edited and deleted through the wizard.</summary>
+	/// <summary>Junk contacts found, reviewed by kind, edited and deleted through the wizard.</summary>
 	public class JunkTests : IDisposable
 	{
 		const BindingFlags NP = BindingFlags.NonPublic | BindingFlags.Instance;

@@ -9,7 +9,7 @@ using Xunit;
 namespace DuplicateRemover.Tests
 {
 	/// <summary>
-	/// Issue 10: FormWizard, the wizard for folders without contacts. Sample Inbox: "Quarterly report" x2, "Team lunch on
+	/// FormWizard, the wizard for folders without contacts. Sample Inbox: "Quarterly report" x2, "Team lunch on
 	/// Friday" x3 = 2 groups / 3 duplicate mails; Calendar "Dentist" x2, Tasks "Submit expense report" x2, Notes
 	/// "Call the bank" x2, Journal one item.
 	/// </summary>

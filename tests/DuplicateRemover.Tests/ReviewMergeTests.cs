@@ -11,7 +11,7 @@ using Xunit;
 namespace DuplicateRemover.Tests
 {
 	/// <summary>
-	/// Review &amp; Merge (issue 7): the results page's button opens FormMergeContacts over the found groups of the
+	/// Review &amp; Merge: the results page's button opens FormMergeContacts over the found groups of the
 	/// sample (rows: John Smith 0-3 (0B,0C,0D), Maria Garcia 4-6 (0E,0F), Peter Brown 7-9, Anna Lee 10-12 (36,37),
 	/// birthdays conflicting). The list is clicked where a user clicks: mouse messages at a row's checkbox, title,
 	/// Dismiss or Merge button.

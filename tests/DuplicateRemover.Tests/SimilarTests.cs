@@ -9,7 +9,7 @@ using Xunit;
 namespace DuplicateRemover.Tests
 {
 	/// <summary>
-	/// Issue 9: similar contacts searched after the junk step, shown group by group in FormMergeSimilars (list,
+	/// Similar contacts searched after the junk step, shown group by group in FormMergeSimilars (list,
 	/// preview, Merge, Skip, Skip all), the results page, and the host's "mergeselected" command.
 	/// Sample Contacts, in search order: John Smith x3, Maria Garcia x2, Peter Brown x2 (duplicates, not removed
 	/// here), Anna Schmidt / Schmidt Anna, Christopher / Cristopher Johnson, David Lee (Microsoft Corporation /

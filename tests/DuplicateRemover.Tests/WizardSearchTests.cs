@@ -8,7 +8,7 @@ using Xunit;
 namespace DuplicateRemover.Tests
 {
 	/// <summary>
-	/// The main wizard (issues 4 and 6): started as the host does (AddIn + "wizard"), driven by its buttons;
+	/// The main wizard: started as the host does (AddIn + "wizard"), driven by its buttons;
 	/// then the search and processing rules through Wizard.DR as the progress page calls it.
 	/// Sample Contacts: John Smith x3, Maria Garcia x2 (the second richer), Peter Brown x2, Anna Lee x2 (birthdays
 	/// conflict) = 4 groups / 5 duplicates, plus the "Project Team" list with 2 repeated members.
@@ -87,7 +87,7 @@ namespace DuplicateRemover.Tests
 		}
 
 
-		//*** issue 4: jobs
+		//*** jobs: search
 
 		[Fact]
 		public void Wizard_OpensOnSampleContactsFolder_WithItsPath()
@@ -165,7 +165,7 @@ namespace DuplicateRemover.Tests
 			Assert.Null(Wizard.GetActiveWizardForm());
 		}
 
-		//*** issue 6: jobs
+		//*** jobs: processing
 
 		[Fact]
 		public void Unlicensed_NextOnResults_ShowsFreeVersionPage_AndRemovesNothing()
