@@ -378,7 +378,7 @@ namespace DuplicateRemover
           public Rectangle rcLabel;
           public Rectangle rcProp;
         }
-        public class DPM
+        public class CPropMetrics
         {
           public Rectangle rcIcon;
           public Rectangle rcValue;
@@ -396,7 +396,7 @@ namespace DuplicateRemover
         public System.Collections.Generic.List<CConflictMetrics> lstConflicts;
 
         public Rectangle rcPropsBounds;
-        public System.Collections.Generic.List<DPM> lstProps;
+        public System.Collections.Generic.List<CPropMetrics> lstProps;
       }
       /// <summary>
       /// Lays out the details tooltip: photo on the left; then title, conflict rows and property
@@ -439,7 +439,7 @@ namespace DuplicateRemover
         else
         {
           Point ptOrigin = new Point( m.rcTitle.Left, m.rcTitle.Bottom );
-          Size sConflictsBounds = new Size( 0, 0 );
+          Size siConflictsBounds = new Size( 0, 0 );
           Point ptPos = ptOrigin;
 
           // conflicts
@@ -463,15 +463,15 @@ namespace DuplicateRemover
 
             ptPos.Y += c.rcBounds.Height;
 
-            sConflictsBounds.Height = ptPos.Y - ptOrigin.Y;
-            sConflictsBounds.Width = sConflictsBounds.Width < c.rcBounds.Width ? c.rcBounds.Width : sConflictsBounds.Width;
+            siConflictsBounds.Height = ptPos.Y - ptOrigin.Y;
+            siConflictsBounds.Width = siConflictsBounds.Width < c.rcBounds.Width ? c.rcBounds.Width : siConflictsBounds.Width;
           }
 
-          m.rcConflictsBounds = new Rectangle( ptOrigin, sConflictsBounds );
+          m.rcConflictsBounds = new Rectangle( ptOrigin, siConflictsBounds );
         }
 
         // props
-        m.lstProps = new System.Collections.Generic.List<CContactMetrics.DPM>();
+        m.lstProps = new System.Collections.Generic.List<CContactMetrics.CPropMetrics>();
         m.rcPropsBounds = new Rectangle( m.rcConflictsBounds.Left, m.rcConflictsBounds.Bottom, 0, 0 );
         if ( lstProps.Count > 0 )
         {
@@ -484,7 +484,7 @@ namespace DuplicateRemover
           {
             CFoundItemProps4Contact.TPropValue oField = lstProps[i];
 
-            CContactMetrics.DPM c = new CContactMetrics.DPM();
+            CContactMetrics.CPropMetrics c = new CContactMetrics.CPropMetrics();
             // Cells are laid out from (0,0) here and shifted into their column by the
             // repositioning loop below.
             Point ptPos = new Point();
@@ -518,7 +518,7 @@ namespace DuplicateRemover
             int cxMax = 0;
             for ( int iProp = iPropFrom; iProp <= iPropTo; iProp++ )
             {
-              CContactMetrics.DPM c = m.lstProps[iProp];
+              CContactMetrics.CPropMetrics c = m.lstProps[iProp];
               int cxTotal = ( c.rcIcon.Width == 0 ? 0 : c.rcIcon.Width + cxNoteSeparator ) + c.rcValue.Width + c.rcNote.Width;
               if ( cxTotal > cxMax ) cxMax = cxTotal;
             }
@@ -535,7 +535,7 @@ namespace DuplicateRemover
             int cxMaxColumn = arColumnWidths[iCol];
             for ( int iProp = iPropFrom; iProp <= iPropTo; iProp++ )
             {
-              CContactMetrics.DPM c = m.lstProps[iProp];
+              CContactMetrics.CPropMetrics c = m.lstProps[iProp];
               Point ptPos = new Point( xLeftProps, m.rcConflictsBounds.Bottom + ( ( iProp - iPropFrom ) * cyProp ) );
               c.rcIcon.Offset( ptPos );
               c.rcValue.Offset( ptPos );
@@ -546,7 +546,7 @@ namespace DuplicateRemover
 
           for ( int i = 0; i < m.lstProps.Count; i++ )
           {
-            CContactMetrics.DPM c = m.lstProps[i];
+            CContactMetrics.CPropMetrics c = m.lstProps[i];
             if ( m.rcPropsBounds.Right < c.rcNote.Right ) m.rcPropsBounds.Width = c.rcNote.Right - m.rcPropsBounds.Left;
             if ( m.rcPropsBounds.Bottom < c.rcNote.Bottom ) m.rcPropsBounds.Height = c.rcNote.Bottom - m.rcPropsBounds.Top;
           }
@@ -660,7 +660,7 @@ namespace DuplicateRemover
             for ( int i = 0; i < m.lstProps.Count; i++ )
             {
               CFoundItemProps4Contact.TPropValue oField = lstProps[i];
-              CContactMetrics.DPM c = m.lstProps[i];
+              CContactMetrics.CPropMetrics c = m.lstProps[i];
               int iColumn = i / MAX_PROPS_PER_COLUMN;
               int cxColumnWidth = arMaxExceededColumns[iColumn];
               int cxActualColumnWidth = 0;
@@ -714,7 +714,7 @@ namespace DuplicateRemover
             m.rcPropsBounds.Width = 0;
             for ( int i = 0; i < m.lstProps.Count; i++ )
             {
-              CContactMetrics.DPM c = m.lstProps[i];
+              CContactMetrics.CPropMetrics c = m.lstProps[i];
               if ( m.rcPropsBounds.Right < c.rcNote.Right ) m.rcPropsBounds.Width = c.rcNote.Right - m.rcPropsBounds.Left;
               if ( m.rcPropsBounds.Bottom < c.rcNote.Bottom ) m.rcPropsBounds.Height = c.rcNote.Bottom - m.rcPropsBounds.Top;
             }
@@ -784,7 +784,7 @@ namespace DuplicateRemover
         for ( int i = 0; i < lstProps.Count; i++ )
         {
           CFoundItemProps4Contact.TPropValue oField = lstProps[i];
-          CContactMetrics.DPM c = m.lstProps[i];
+          CContactMetrics.CPropMetrics c = m.lstProps[i];
 
           // conflict icon
           if ( c.rcIcon.Width > 0 && c.rcIcon.Height > 0 )
@@ -851,8 +851,8 @@ namespace DuplicateRemover
         Size siMaxSize = GetTooltipMaxSize();
 
         string s = ItemResult_Text( oItem );
-        Size sRes = MeasureText( g, s, m_lb.Font, TextFormatFlags.NoPrefix );
-        Size siMetricsBounds = new Size( sRes.Width + padContentResult.X + padContentResult.X, sRes.Height + padContentResult.Y + padContentResult.Y );
+        Size siText = MeasureText( g, s, m_lb.Font, TextFormatFlags.NoPrefix );
+        Size siMetricsBounds = new Size( siText.Width + padContentResult.X + padContentResult.X, siText.Height + padContentResult.Y + padContentResult.Y );
 
         // we don't need more that maximum available
         if ( siMetricsBounds.Width > siMaxSize.Width )
@@ -1353,9 +1353,9 @@ namespace DuplicateRemover
           // new last row of a group, is removed and reinserted so it is measured again.
           for ( int i = iTo - ari.Count; i >= iFrom; i-- )
           {
-            int cxDP_SO = GetItemHeight( i );
-            int cxDP_SN = CalcItemHeight( i );
-            if ( cxDP_SO != cxDP_SN )
+            int cyOld = GetItemHeight( i );
+            int cyNew = CalcItemHeight( i );
+            if ( cyOld != cyNew )
             {
               CListItem item = (CListItem)Items[i];
               Items.RemoveAt( i );
@@ -1379,9 +1379,9 @@ namespace DuplicateRemover
         return;
       }
 
-      int cxIndex = -1;
-      int cxCount = 0;
-      if ( !GetGroupInfo( iItem, out cxIndex, out cxCount ) )
+      int iHeader = -1;
+      int cItems = 0;
+      if ( !GetGroupInfo( iItem, out iHeader, out cItems ) )
       {
         Globals.Log.Assert( false, "CtlContactsDuplicates.RefreshAfterDismiss", "0" );
         return;
@@ -1391,7 +1391,7 @@ namespace DuplicateRemover
       ClearHotItem();
       // Removes the header and its cItems body rows, from the last row to the first so indices
       // stay valid.
-      for ( int i = cxIndex + cxCount; i >= cxIndex; i-- )
+      for ( int i = iHeader + cItems; i >= iHeader; i-- )
         Items.RemoveAt( i );
       EndUpdate();
       UpdateHotItem( PointToClient( WinApi.GetCursorPos() ), EMouseEvent.Move );
@@ -1407,7 +1407,7 @@ namespace DuplicateRemover
     /// The item height is the title row plus m_cPropsRows prop lines, but never less than the
     /// default photo.
     /// </summary>
-    private int DefaultItemContentHeight { get { if ( m_nDefaultItemContentHeight_ <= 0 ) { int cx = FontUnderlineBold.Height + m_cPropsRows * Font.Height; int cyPhoto = PhotoDefaultSize.Height; m_nDefaultItemContentHeight_ = ( cx > cyPhoto ? cx : cyPhoto ); } return m_nDefaultItemContentHeight_; } }
+    private int DefaultItemContentHeight { get { if ( m_nDefaultItemContentHeight_ <= 0 ) { int cyText = FontUnderlineBold.Height + m_cPropsRows * Font.Height; int cyPhoto = PhotoDefaultSize.Height; m_nDefaultItemContentHeight_ = ( cyText > cyPhoto ? cyText : cyPhoto ); } return m_nDefaultItemContentHeight_; } }
     #endregion
 
     private static void GetResultPictureAndLabel(EFoundItemResult eResult, out Bitmap bmpPicture, out string sLabel)
@@ -2069,10 +2069,10 @@ namespace DuplicateRemover
 
         int iGroup = -1, cItems = 0;
         GetGroupInfo( iItem, out iGroup, out cItems );
-        CListItem itemIndicant = (CListItem)Items[iGroup];
+        CListItem itemHeader = (CListItem)Items[iGroup];
 
         // confirmation
-        if ( System.Windows.Forms.MessageBox.Show( this, string.Format( Lang( "MsgDismissWarning" ), itemIndicant.DisplayTitle ), Globals.Lang["LID_TITLE"], MessageBoxButtons.YesNo ) != System.Windows.Forms.DialogResult.Yes )
+        if ( System.Windows.Forms.MessageBox.Show( this, string.Format( Lang( "MsgDismissWarning" ), itemHeader.DisplayTitle ), Globals.Lang["LID_TITLE"], MessageBoxButtons.YesNo ) != System.Windows.Forms.DialogResult.Yes )
           return;
 
         itemRoot.Group.DismissGroup();
@@ -2281,7 +2281,7 @@ namespace DuplicateRemover
       try
       {
         CListItem item = (CListItem)Items[e.Index];
-        CListItemMetrics rcMetrics = GetItemMetrics( e.Index, e.Bounds );
+        CListItemMetrics im = GetItemMetrics( e.Index, e.Bounds );
 
         Rectangle rcStartForTemp = new Rectangle( new Point( 0, 0 ), e.Bounds.Size );
         Graphics g = e.Graphics;
@@ -2291,16 +2291,16 @@ namespace DuplicateRemover
         {
           bufferedGraphics = BufferedGraphicsManager.Current.Allocate( e.Graphics, rcStartForTemp );
           g = bufferedGraphics.Graphics;
-          rcMetrics.Offset( new Point( -e.Bounds.Location.X, -e.Bounds.Location.Y ) );
+          im.Offset( new Point( -e.Bounds.Location.X, -e.Bounds.Location.Y ) );
         }
 
         switch ( item.eType )
         {
           case EListItem.Header:
-            OnDrawItem_DrawHeader( g, item, rcMetrics, e.Index, e.State );
+            OnDrawItem_DrawHeader( g, item, im, e.Index, e.State );
             break;
           case EListItem.Item:
-            OnDrawItem_DrawItem( g, item, rcMetrics, e.Index, e.State );
+            OnDrawItem_DrawItem( g, item, im, e.Index, e.State );
             break;
           default:
             throw new Exception( "Invalid item type" );
@@ -2516,14 +2516,14 @@ namespace DuplicateRemover
     /// dropping one leading character at a time until the text fits. The end-ellipsis flags are
     /// removed so the two ellipses do not combine.
     /// </summary>
-    private static void DrawTextEx(Graphics g, string sValue, Font fnt, Rectangle rcValue, Color clrFore, Color clrBack, TextFormatFlags flags, bool bEllipisAtStart)
+    private static void DrawTextEx(Graphics g, string sValue, Font fnt, Rectangle rcValue, Color clrFore, Color clrBack, TextFormatFlags flags, bool bEllipsisAtStart)
     {
       int cxWidth = 0;
       int cValue = string.IsNullOrEmpty( sValue ) ? 0 : sValue.Length;
-      String sTooltip = null;
+      String sClipped = null;
 
       if ( cValue <= 0 ) return;
-      if ( !bEllipisAtStart )
+      if ( !bEllipsisAtStart )
       {
         TextRenderer.DrawText( g, sValue, fnt, rcValue, clrFore, clrBack, flags );
         return;
@@ -2546,14 +2546,14 @@ namespace DuplicateRemover
 
       for ( int i = 1; i < cValue; i++ )
       {
-        sTooltip = "..." + sValue.Substring( i );
-        if ( MeasureText( g, sTooltip, fnt ).Width <= rcValue.Width )
+        sClipped = "..." + sValue.Substring( i );
+        if ( MeasureText( g, sClipped, fnt ).Width <= rcValue.Width )
           break;
-        sTooltip = null;
+        sClipped = null;
       }
 
-      if ( sTooltip == null ) sTooltip = "...";
-      TextRenderer.DrawText( g, sTooltip, fnt, rcValue, clrFore, clrBack, flags );
+      if ( sClipped == null ) sClipped = "...";
+      TextRenderer.DrawText( g, sClipped, fnt, rcValue, clrFore, clrBack, flags );
     }
 
     private Color OnDrawItem_GetDisplayTitleColor(CListItem item, int index)
@@ -2634,9 +2634,9 @@ namespace DuplicateRemover
         rcRest = rcClient;
       else
       {
-        int iLastItem = GetItemRectangle( Items.Count - 1 ).Bottom;
-        if ( iLastItem > rcClient.Bottom ) return;
-        rcRest = new Rectangle( rcClient.Left, iLastItem, rcClient.Width, rcClient.Height - iLastItem );
+        int yItemsBottom = GetItemRectangle( Items.Count - 1 ).Bottom;
+        if ( yItemsBottom > rcClient.Bottom ) return;
+        rcRest = new Rectangle( rcClient.Left, yItemsBottom, rcClient.Width, rcClient.Height - yItemsBottom );
       }
       try
       {
@@ -2656,8 +2656,7 @@ namespace DuplicateRemover
     #endregion
     protected override void WndProc(ref Message m)
     {
-      int iMsg = m.Msg;
-      switch ( iMsg )
+      switch ( m.Msg )
       {
         case (int)WinApi.WM.ERASEBKGND:
           if ( DrawMode == DrawMode.Normal )
@@ -2668,18 +2667,18 @@ namespace DuplicateRemover
           // Reports the background as erased, so the system never fills it.
           m.Result = new IntPtr( 1 );
           return;
-        case 276: // WM_HSCROLL
-        case 277: // WM_VSCROLL
-        case 522: // WM_MOUSEWHEEL
-        case 526: // WM_MOUSEHWHEEL
+        case (int)WinApi.WM.HSCROLL:
+        case (int)WinApi.WM.VSCROLL:
+        case (int)WinApi.WM.MOUSEWHEEL:
+        case (int)WinApi.WM.MOUSEHWHEEL:
           base.WndProc( ref m );
           // Scrolling moves rows under a still cursor, so the hot item is recomputed after the
           // base handling.
           UpdateHotItem( PointToClient( WinApi.GetCursorPos() ), EMouseEvent.Move );
           return;
 
-        case 513: // WM_LBUTTONDOWN
-        case 516: // WM_RBUTTONDOWN
+        case (int)WinApi.WM.LBUTTONDOWN:
+        case (int)WinApi.WM.RBUTTONDOWN:
           OnBeforeMouseDown( ref m );
           base.WndProc( ref m );
           return;
