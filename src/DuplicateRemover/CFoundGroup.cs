@@ -98,8 +98,7 @@ namespace DuplicateRemover
 			if (m_bDismissed) return EFoundItemResult.Dismissed;
 			bool bConflict = false, bPending = false, bMerged = false, bDeleted = false;
 			EFoundItemResult eError = EFoundItemResult.None;
-			List<CFoundItem> items = GetAllItems(true, false);
-			foreach (CFoundItem item in items)
+			foreach (CFoundItem item in GetAllItems(true, false))
 			{
 				switch (item.Result)
 				{
@@ -176,7 +175,7 @@ namespace DuplicateRemover
 		}
 		private static string ProfileHash(HashAlgorithm hash)
 		{
-			string sProfile = Wizard.fp == null || Wizard.fp.RdoSession == null ? "" : ((IRDOSession)Wizard.fp.RdoSession).ProfileName;
+			string sProfile = Wizard.fp == null || Wizard.fp.RdoSession == null ? "" : Wizard.fp.RdoSession.ProfileName;
 			return Hex(hash, sProfile ?? "");
 		}
 		/// <summary>Hash of the sorted keys of all items, so the order and the original do not matter.</summary>

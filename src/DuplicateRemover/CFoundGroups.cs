@@ -495,7 +495,7 @@ namespace DuplicateRemover
 
 		public void RegLoadDismissedState(out int cDismissedGroups, out int cDismissedDuplicates)
 		{
-			string sProfileName = ((IRDOSession)Wizard.fp.RdoSession).ProfileName;
+			string sProfileName = Wizard.fp.RdoSession.ProfileName;
 			using (HashAlgorithm hash = new MD5CryptoServiceProvider())
 			{
 				cDismissedGroups = 0;

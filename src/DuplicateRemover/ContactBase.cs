@@ -236,9 +236,9 @@ namespace DuplicateRemover
             AutoCompleteStringCollection acscColl = new AutoCompleteStringCollection();
             if (string.IsNullOrEmpty(sFirstName) && string.IsNullOrEmpty(sEmail) && string.IsNullOrEmpty(sCompany) && string.IsNullOrEmpty(sPhone))
             {
-                foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in m_Last2Item)
+                foreach (KeyValuePair<string, ICollection<TItem>> kvpLast in m_Last2Item)
                 {
-                    acscColl.Add(kvpFirst.Key);
+                    acscColl.Add(kvpLast.Key);
                 }
             }
             else
@@ -246,9 +246,9 @@ namespace DuplicateRemover
                 OrderedMultiDictionary<string, TItem> mdRestriction = Restrict(sFirstName, null, sEmail, sCompany, sPhone, ERestrictSort.ByLastUnique);
                 if (mdRestriction != null)
                 {
-                    foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in mdRestriction)
+                    foreach (KeyValuePair<string, ICollection<TItem>> kvpLast in mdRestriction)
                     {
-                        if (kvpFirst.Key.Length > 0) acscColl.Add(kvpFirst.Key);
+                        if (kvpLast.Key.Length > 0) acscColl.Add(kvpLast.Key);
                     }
                 }
             }
@@ -263,9 +263,9 @@ namespace DuplicateRemover
             AutoCompleteStringCollection acscColl = new AutoCompleteStringCollection();
             if (string.IsNullOrEmpty(sFirstName) && string.IsNullOrEmpty(sLastName) && string.IsNullOrEmpty(sCompany) && string.IsNullOrEmpty(sPhone))
             {
-                foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in m_Email2Item)
+                foreach (KeyValuePair<string, ICollection<TItem>> kvpEmail in m_Email2Item)
                 {
-                    acscColl.Add(kvpFirst.Key);
+                    acscColl.Add(kvpEmail.Key);
                 }
             }
             else
@@ -273,9 +273,9 @@ namespace DuplicateRemover
                 OrderedMultiDictionary<string, TItem> mdRestriction = Restrict(sFirstName, sLastName, null, sCompany, sPhone, ERestrictSort.ByEmailUnique);
                 if (mdRestriction != null)
                 {
-                    foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in mdRestriction)
+                    foreach (KeyValuePair<string, ICollection<TItem>> kvpEmail in mdRestriction)
                     {
-                        if (kvpFirst.Key.Length > 0) acscColl.Add(kvpFirst.Key);
+                        if (kvpEmail.Key.Length > 0) acscColl.Add(kvpEmail.Key);
                     }
                 }
             }
@@ -290,9 +290,9 @@ namespace DuplicateRemover
             AutoCompleteStringCollection acscColl = new AutoCompleteStringCollection();
             if (string.IsNullOrEmpty(sFirstName) && string.IsNullOrEmpty(sLastName) && string.IsNullOrEmpty(sEmail) && string.IsNullOrEmpty(sPhone))
             {
-                foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in m_Company2Item)
+                foreach (KeyValuePair<string, ICollection<TItem>> kvpCompany in m_Company2Item)
                 {
-                    acscColl.Add(kvpFirst.Key);
+                    acscColl.Add(kvpCompany.Key);
                 }
             }
             else
@@ -300,9 +300,9 @@ namespace DuplicateRemover
                 OrderedMultiDictionary<string, TItem> mdRestriction = Restrict(sFirstName, sLastName, sEmail, null, sPhone, ERestrictSort.ByCompanyUnique);
                 if (mdRestriction != null)
                 {
-                    foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in mdRestriction)
+                    foreach (KeyValuePair<string, ICollection<TItem>> kvpCompany in mdRestriction)
                     {
-                        if (kvpFirst.Key.Length > 0) acscColl.Add(kvpFirst.Key);
+                        if (kvpCompany.Key.Length > 0) acscColl.Add(kvpCompany.Key);
                     }
                 }
             }
@@ -317,9 +317,9 @@ namespace DuplicateRemover
             AutoCompleteStringCollection acscColl = new AutoCompleteStringCollection();
             if (string.IsNullOrEmpty(sFirstName) && string.IsNullOrEmpty(sLastName) && string.IsNullOrEmpty(sEmail) && string.IsNullOrEmpty(sCompany))
             {
-                foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in m_Phone2Item)
+                foreach (KeyValuePair<string, ICollection<TItem>> kvpPhone in m_Phone2Item)
                 {
-                    acscColl.Add(kvpFirst.Key);
+                    acscColl.Add(kvpPhone.Key);
                 }
             }
             else
@@ -327,9 +327,9 @@ namespace DuplicateRemover
                 OrderedMultiDictionary<string, TItem> mdRestriction = Restrict(sFirstName, sLastName, sEmail, sCompany, null, ERestrictSort.ByPhoneUnique);
                 if (mdRestriction != null)
                 {
-                    foreach (KeyValuePair<string, ICollection<TItem>> kvpFirst in mdRestriction)
+                    foreach (KeyValuePair<string, ICollection<TItem>> kvpPhone in mdRestriction)
                     {
-                        if (kvpFirst.Key.Length > 0) acscColl.Add(kvpFirst.Key);
+                        if (kvpPhone.Key.Length > 0) acscColl.Add(kvpPhone.Key);
                     }
                 }
             }
@@ -488,7 +488,7 @@ namespace DuplicateRemover
                 int nSwitch = 1;
                 string[] arSwitches = null;
                 string s = "";
-                bool bUnique = false, bCollectEmptiess = false;
+                bool bUnique = false, bCollectEmpties = false;
                 switch (nSort)
                 {
                     case ERestrictSort.ByFirst:
@@ -496,7 +496,7 @@ namespace DuplicateRemover
                     case ERestrictSort.ByFirstUniqueNonempties:
                         s = oi.FirstName;
                         bUnique = nSort == ERestrictSort.ByFirstUnique;
-                        bCollectEmptiess = nSort != ERestrictSort.ByFirstUniqueNonempties;
+                        bCollectEmpties = nSort != ERestrictSort.ByFirstUniqueNonempties;
                         if (oi.FromMail)
                         {
                             // When the orientation is known from the query, only the word in the
@@ -519,7 +519,7 @@ namespace DuplicateRemover
                     case ERestrictSort.ByLastUniqueNonempties:
                         s = oi.LastName;
                         bUnique = nSort == ERestrictSort.ByLastUnique;
-                        bCollectEmptiess = nSort != ERestrictSort.ByLastUniqueNonempties;
+                        bCollectEmpties = nSort != ERestrictSort.ByLastUniqueNonempties;
                         if (oi.FromMail)
                         {
                             if (bFirstLast != null)
@@ -566,7 +566,7 @@ namespace DuplicateRemover
                         // email, so the single-key branch below handles it.
                         if (nSwitch == 0) nSwitch = 1;
                         bUnique = nSort == ERestrictSort.ByEmailUnique;
-                        bCollectEmptiess = nSort != ERestrictSort.ByEmailUniqueNonempties;
+                        bCollectEmpties = nSort != ERestrictSort.ByEmailUniqueNonempties;
                         break;
 
                     case ERestrictSort.ByCompany:
@@ -574,7 +574,7 @@ namespace DuplicateRemover
                     case ERestrictSort.ByCompanyUniqueNonempties:
                         s = oi.Company;
                         bUnique = nSort == ERestrictSort.ByCompanyUnique;
-                        bCollectEmptiess = nSort != ERestrictSort.ByCompanyUniqueNonempties;
+                        bCollectEmpties = nSort != ERestrictSort.ByCompanyUniqueNonempties;
                         break;
 
                     case ERestrictSort.ByPhone:
@@ -591,7 +591,7 @@ namespace DuplicateRemover
                             arSwitches = oi.arPhones;
                         }
                         bUnique = nSort == ERestrictSort.ByPhoneUnique;
-                        bCollectEmptiess = nSort != ERestrictSort.ByPhoneUniqueNonempties;
+                        bCollectEmpties = nSort != ERestrictSort.ByPhoneUniqueNonempties;
                         break;
 
                     default:
@@ -602,13 +602,13 @@ namespace DuplicateRemover
                     // The Unique sorts keep one entry per key, and the Nonempties sorts drop "".
                     // The counts in CountContacts depend on this: the number of unique non-empty
                     // keys is the number of distinct candidate values.
-                    if ((bCollectEmptiess || s.Length > 0) && (!bUnique || !mdRestrictionResult.ContainsKey(s)))
+                    if ((bCollectEmpties || s.Length > 0) && (!bUnique || !mdRestrictionResult.ContainsKey(s)))
                         mdRestrictionResult.Add(s, oi);
                 }
                 else for (int i = 0; i < nSwitch; i++)
                     {
                         s = arSwitches[i];
-                        if (bCollectEmptiess || s.Length > 0)
+                        if (bCollectEmpties || s.Length > 0)
                         {
                             if (!bUnique || !mdRestrictionResult.ContainsKey(s))
                                 mdRestrictionResult.Add(arSwitches[i], oi);
@@ -1754,7 +1754,7 @@ namespace DuplicateRemover
             string sPath = null;
             bool bDetailed = (Globals.Options.LogLevel == JaldaRel.IO.Log.ELevel.Full);
             int nByNowSyncedCount = 0;
-            Dictionary<string, int> dxEmailTestCorrection = new Dictionary<string, int>();
+            Dictionary<string, int> mapSeenSenders = new Dictionary<string, int>();
             try
             {
                 if (bDetailed) sPath = ((RDOFolder2)oFolder).FolderPath;
@@ -1813,8 +1813,8 @@ namespace DuplicateRemover
                             // in this pass stays indexed, and later copies are pulled from the
                             // indexes but kept in mapItems.
                             string sCheck = (oItem.FirstName + "|" + oItem.LastName + "|" + oItem.Email1).ToLower();
-                            if (dxEmailTestCorrection.ContainsKey(sCheck)) bCDup = true;
-                            else dxEmailTestCorrection.Add(sCheck, 1);
+                            if (mapSeenSenders.ContainsKey(sCheck)) bCDup = true;
+                            else mapSeenSenders.Add(sCheck, 1);
                             if (bCDup && oItem.InDictionary)
                             {
                                 RemoveFromDictionaries(oItem);
@@ -1865,8 +1865,7 @@ namespace DuplicateRemover
                             }
                         }
                     }
-                    string sEmail1 = om.SenderEmailAddress;
-                    oItem.Email1 = sEmail1;
+                    oItem.Email1 = om.SenderEmailAddress;
                     if (oItem.Email1 == null) oItem.Email1 = string.Empty;
                     else if (oItem.Email1.Length > 0 && oItem.Email1.IndexOf('@') == -1)
                     {
@@ -1881,8 +1880,8 @@ namespace DuplicateRemover
                         // collapse to one indexed entry. Duplicates are still stored in mapItems
                         // so that they count as synchronized.
                         string sDupCheck = (oItem.FirstName + "|" + oItem.LastName + "|" + oItem.Email1).ToLower();
-                        if (dxEmailTestCorrection.ContainsKey(sDupCheck)) bDup = true;
-                        else dxEmailTestCorrection.Add(sDupCheck, 1);
+                        if (mapSeenSenders.ContainsKey(sDupCheck)) bDup = true;
+                        else mapSeenSenders.Add(sDupCheck, 1);
                         bool bfn = oItem.FirstName.Length > 0, bln = oItem.LastName.Length > 0;
                         if (bfn || bln)
                         {
