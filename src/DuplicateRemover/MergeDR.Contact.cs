@@ -93,15 +93,15 @@ namespace DuplicateRemover
                     string sTemp = sFirstName2; sFirstName2 = sLastName2; sLastName2 = sTemp;
                 }
                 sLogAction = "FirstName";
-                bool bFirstEmpty1 = IsEmptyString(sFirstName1);
-                bool bFirstEmpty2 = IsEmptyString(sFirstName2);
+                bool bEmpty1 = IsEmptyString(sFirstName1);
+                bool bEmpty2 = IsEmptyString(sFirstName2);
                 // In detect-only mode an empty field on Item1 is not reported, because filling it
                 // is not a conflict. Nothing is written either.
-                if (bFirstEmpty1 && !bFirstEmpty2 && !bDetectonly) {
+                if (bEmpty1 && !bEmpty2 && !bDetectonly) {
                     MergeLogAction(sLogAction, EMergeLogAction.mlaSet, sFirstName2);
                     Item1.FirstName = sFirstName2;
                     bDirty = true;
-                } else if (!bFirstEmpty1 && !bFirstEmpty2 && StrComp(sFirstName1, sFirstName2, true) != 0) {
+                } else if (!bEmpty1 && !bEmpty2 && StrComp(sFirstName1, sFirstName2, true) != 0) {
                     bool bReportConflict = true;
                     // The similar rules apply only when Item1's first name was empty at
                     // initialisation, meaning every value it holds now came from earlier
@@ -145,15 +145,15 @@ namespace DuplicateRemover
 
                 // === Middle Name ===
                 sLogAction = "MiddleName";
-                // bFirstEmpty1 and bFirstEmpty2 are reused here to mean "Item1's field is empty"
+                // bEmpty1 and bEmpty2 are reused here to mean "Item1's field is empty"
                 // and "Item2's field is empty" for each following field.
-                bFirstEmpty1 = IsEmptyString(Item1.MiddleName);
-                bFirstEmpty2 = IsEmptyString(Item2.MiddleName);
-                if (bFirstEmpty1 && !bFirstEmpty2 && !bDetectonly) {
+                bEmpty1 = IsEmptyString(Item1.MiddleName);
+                bEmpty2 = IsEmptyString(Item2.MiddleName);
+                if (bEmpty1 && !bEmpty2 && !bDetectonly) {
                     MergeLogAction(sLogAction, EMergeLogAction.mlaSet, Item2.MiddleName);
                     Item1.MiddleName = Item2.MiddleName;
                     bDirty = true;
-                } else if (!bFirstEmpty1 && !bFirstEmpty2 && StrComp(Item1.MiddleName, Item2.MiddleName, true) != 0) {
+                } else if (!bEmpty1 && !bEmpty2 && StrComp(Item1.MiddleName, Item2.MiddleName, true) != 0) {
                     MergeLogAction(sLogAction, EMergeLogAction.mlaConflict, Item1.MiddleName, Item2.MiddleName);
                     if (nMode != EMergeItemsMode.MergeSkipConflicts) {
                         nRet = EMergeItemsResult.mirConflict;
@@ -165,13 +165,13 @@ namespace DuplicateRemover
                 sLogAction = "LastName";
                 // This compares against the local copies, which may have been swapped above, so a
                 // reversed duplicate supplies its first name as the last name.
-                bFirstEmpty1 = IsEmptyString(sLastName1);
-                bFirstEmpty2 = IsEmptyString(sLastName2);
-                if (bFirstEmpty1 && !bFirstEmpty2 && !bDetectonly){
+                bEmpty1 = IsEmptyString(sLastName1);
+                bEmpty2 = IsEmptyString(sLastName2);
+                if (bEmpty1 && !bEmpty2 && !bDetectonly){
                     MergeLogAction(sLogAction, EMergeLogAction.mlaSet, sLastName2);
                     Item1.LastName = sLastName2;
                     bDirty = true;
-                } else if (!bFirstEmpty1 && !bFirstEmpty2 && StrComp(sLastName1, sLastName2, true) != 0) {
+                } else if (!bEmpty1 && !bEmpty2 && StrComp(sLastName1, sLastName2, true) != 0) {
                     bool bReportConflict = true;
                     // This mirrors the first-name similar rules, gated on Item1's last name having
                     // been empty at initialisation.
@@ -230,13 +230,13 @@ namespace DuplicateRemover
 
                 // === Suffix ===
                 sLogAction = "Suffix";
-                bFirstEmpty1 = IsEmptyString(Item1.Suffix);
-                bFirstEmpty2 = IsEmptyString(Item2.Suffix);
-                if (bFirstEmpty1 && !bFirstEmpty2 && !bDetectonly){
+                bEmpty1 = IsEmptyString(Item1.Suffix);
+                bEmpty2 = IsEmptyString(Item2.Suffix);
+                if (bEmpty1 && !bEmpty2 && !bDetectonly){
                     MergeLogAction(sLogAction, EMergeLogAction.mlaSet, Item2.Suffix);
                     Item1.Suffix = Item2.Suffix;
                     bDirty = true;
-                } else if (!bFirstEmpty1 && !bFirstEmpty2 && StrComp(Item1.Suffix, Item2.Suffix, true) != 0) {
+                } else if (!bEmpty1 && !bEmpty2 && StrComp(Item1.Suffix, Item2.Suffix, true) != 0) {
                     MergeLogAction(sLogAction, EMergeLogAction.mlaConflict, Item1.Suffix, Item2.Suffix);
                     if (nMode != EMergeItemsMode.MergeSkipConflicts) {
                         nRet = EMergeItemsResult.mirConflict;
@@ -246,14 +246,14 @@ namespace DuplicateRemover
                 
                 // === CompanyName ===
                 sLogAction = "CompanyName" + (bCompanyRule ? "(CompanyContactsRule)" : "(PersonalContactsRule)");
-                bFirstEmpty1 = IsEmptyString(Item1.CompanyName);
-                bFirstEmpty2 = IsEmptyString(Item2.CompanyName);
+                bEmpty1 = IsEmptyString(Item1.CompanyName);
+                bEmpty2 = IsEmptyString(Item2.CompanyName);
 
-                if (bFirstEmpty1 && !bFirstEmpty2 && !bDetectonly){
+                if (bEmpty1 && !bEmpty2 && !bDetectonly){
                     MergeLogAction(sLogAction, EMergeLogAction.mlaSet, Item2.CompanyName);
                     Item1.CompanyName = Item2.CompanyName;
                     bDirty = true;
-                } else if (!bFirstEmpty1 && !bFirstEmpty2 && StrComp(Item1.CompanyName, Item2.CompanyName, true) != 0) {
+                } else if (!bEmpty1 && !bEmpty2 && StrComp(Item1.CompanyName, Item2.CompanyName, true) != 0) {
                     if (bCompanyRule) {
                         bool bReportConflict = true;
                         Globals.Log.Assert(nContactType != EContactType.ctPersonalContact && nOppositeContactType != EContactType.ctPersonalContact, "MergeDR.MergeContactsPreview", "Company582");
@@ -303,13 +303,13 @@ namespace DuplicateRemover
 
                 // === Department ===
                 sLogAction = "Department" + (bCompanyRule ? "(CompanyContactsRule)" : "(PersonalContactsRule)");
-                bFirstEmpty1 = IsEmptyString(Item1.Department);
-                bFirstEmpty2 = IsEmptyString(Item2.Department);
-                if (bFirstEmpty1 && !bFirstEmpty2 && !bDetectonly){
+                bEmpty1 = IsEmptyString(Item1.Department);
+                bEmpty2 = IsEmptyString(Item2.Department);
+                if (bEmpty1 && !bEmpty2 && !bDetectonly){
                     MergeLogAction(sLogAction, EMergeLogAction.mlaSet, Item2.Department);
                     Item1.Department = Item2.Department;
                     bDirty = true;
-                } else if (!bFirstEmpty1 && !bFirstEmpty2 && StrComp(Item1.Department, Item2.Department, true) != 0) {
+                } else if (!bEmpty1 && !bEmpty2 && StrComp(Item1.Department, Item2.Department, true) != 0) {
                     if (bCompanyRule) {
                         Globals.Log.Assert(nContactType != EContactType.ctPersonalContact && nOppositeContactType != EContactType.ctPersonalContact, "MergeDR.MergeContactsPreview", "Department618");
                         MergeLogAction(sLogAction, EMergeLogAction.mlaConflict, Item1.Department, Item2.Department);

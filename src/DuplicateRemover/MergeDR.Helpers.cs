@@ -634,7 +634,7 @@ namespace DuplicateRemover
             else if (t2.IndexOf(t1, StringComparison.CurrentCultureIgnoreCase) >= 0) { sNew = b2; nAction = EMergeLogAction.mlaReplace; }
             else { sNew = b1.TrimEnd() + "\r\n\r\n----------\r\n" + b2; nAction = EMergeLogAction.mlaMerge; }
             if (m_bMergeLogBody) MergeLogAction("Body", nAction, nAction == EMergeLogAction.mlaSet ? b2 : b1, b2, sNew);
-            else MergeLogAction("Body", nAction, nAction == EMergeLogAction.mlaSet ? (object)("length " + b2.Length) : "length " + b1.Length, "length " + b2.Length, "length " + sNew.Length);
+            else MergeLogAction("Body", nAction, nAction == EMergeLogAction.mlaSet ? "length " + b2.Length : "length " + b1.Length, "length " + b2.Length, "length " + sNew.Length);
             Item1.Body = sNew;
             return true;
         }

@@ -14,7 +14,7 @@ namespace DuplicateRemover {
             // instead of an exception.
             EMergeItemsResult nMergeItemsResult = EMergeItemsResult.mirError;
 
-            string sMergeLog = null;
+            string sConflicts = null;
 
             Globals.Log.Assert(options != null, "MergeDR.MergeSimilars", "0");
 
@@ -28,7 +28,7 @@ namespace DuplicateRemover {
                 Item1.InternetCodepage = 0; // to avoid throwing exception on cp conversion
                 Item2.InternetCodepage = 0;
 
-                // Conflicting fields are skipped, not overwritten; the merge log is produced here
+                // Conflicting fields are skipped, not overwritten; their list (sConflicts) is filled
                 // but not returned. Both codepages are put back, also when the merge throws.
                 try {
                     nMergeItemsResult = MergeContacts(
@@ -36,7 +36,7 @@ namespace DuplicateRemover {
                         Item2,
                         EMergeItemsMode.MergeSkipConflicts,
                         options,
-                        out sMergeLog
+                        out sConflicts
                     );
                 } finally {
                     Item1.InternetCodepage = nDstCP;

@@ -540,7 +540,6 @@ namespace DuplicateRemover
 
                 sStep = "Gender";
                 {
-                    CCompareProperty Prop = OLProps["Contact.Gender"];
                     // olUnspecified stands for "no gender", so it plays the role of an empty
                     // string here.
                     bool bEmpty1 = Item1.Gender == rdoGender.olUnspecified;
