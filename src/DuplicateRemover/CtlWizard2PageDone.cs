@@ -70,8 +70,8 @@ namespace DuplicateRemover
         /// Numbers cast to EWizardButton identify this page's extra buttons; they must not equal
         /// any other EWizardButton value handled in OnWizardButtonClick.
         /// </summary>
-        private const EWizardButton wbSkip                  = (EWizardButton) 200;
-        private const EWizardButton wbReviewSearchResults   = (EWizardButton) 201;
+        private const EWizardButton wbSkip                  = (EWizardButton) EWizard2Button.wbSkip;
+        private const EWizardButton wbReviewSearchResults   = (EWizardButton) EWizard2Button.wbReviewAndMerge;
         #endregion Private Consts
 
         #region Private Vars, Consts
@@ -320,7 +320,7 @@ namespace DuplicateRemover
                     LinkLabelLinkClickedEventArgs e)
         {
             // Displays the corresponding help file
-            ((CLib4Team) Globals.Lib).ShowContextHelp( "Wizard_Conflicts.htm" );
+            Globals.Lib.ShowContextHelp( "Wizard_Conflicts.htm" );
         }
         #endregion Event Hanlders
 
@@ -722,7 +722,7 @@ namespace DuplicateRemover
                                                         | ( bVisible11 ? (int) eStat11 : 0 ) );
 
             Padding ptMargins         = lblStat_DupsFound_count.Margin;
-            int     nPanHeight        = lblStat_DupsFound_text .Height;
+            int     nLinesHeight      = lblStat_DupsFound_text .Height;
             int     nTopLoc           = ptMargins.Top;
             int     nLinesToShow      = 0;
             int     nLinesCountWidthMx= 0;
@@ -769,10 +769,10 @@ namespace DuplicateRemover
             // label height is kept as is.
             int         nLinesHeightMin= panStats.Height / (nLinesToShow >= nLinesMin ? nLinesToShow: nLinesMin)
                         - ( ptMargins.Top + ptMargins.Bottom );
-            if( nPanHeight < nLinesHeightMin )
+            if( nLinesHeight < nLinesHeightMin )
             {
-                nTopLoc        += (nLinesHeightMin - nPanHeight)/ 2;
-                nPanHeight     = nLinesHeightMin;
+                nTopLoc        += (nLinesHeightMin - nLinesHeight)/ 2;
+                nLinesHeight   = nLinesHeightMin;
             }
 
             for( int intStat = 1; intStat <= 1024*1024*256-1; intStat *= 2 )
@@ -793,7 +793,7 @@ namespace DuplicateRemover
                                                , nTopLoc );
                 lblText .Location = new Point( m_nStatsLeft + nLinesCountWidthMx + ptMargins.Right                 , nTopLoc );
 
-                nTopLoc   += nPanHeight + ptMargins.Bottom;
+                nTopLoc   += nLinesHeight + ptMargins.Bottom;
             }
 
 
@@ -879,11 +879,11 @@ namespace DuplicateRemover
             }
 
             // refine lines spaces, no more than 'nLinesTotal' visible lines of stats allowed
-            int     ceilLinesMin      = Globals.Lib.GetRest() == 0 ? 5 : 4;  // there is a Banner, one line less
+            int     nLinesMin         = Globals.Lib.GetRest() == 0 ? 5 : 4;  // there is a Banner, one line less
             // Same spacing rule as panStats_UpdateLayout. The divisor is panStats.Height, not
             // panStats2's; both panels are given the same size in the constructor and grow
             // together with the banner.
-            int     nLinesHeightMin   = panStats.Height / (nLinesTotal >= ceilLinesMin ? nLinesTotal: ceilLinesMin)
+            int     nLinesHeightMin   = panStats.Height / (nLinesTotal >= nLinesMin ? nLinesTotal: nLinesMin)
                         - ( ptMargins.Top + ptMargins.Bottom );
             if( nLinesHeight < nLinesHeightMin )
             {

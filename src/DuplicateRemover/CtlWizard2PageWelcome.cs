@@ -374,16 +374,16 @@ namespace DuplicateRemover
 			// When switching is disabled, the picker is restricted and a non-contact choice is
 			// rejected below. Otherwise any supported folder may be picked and can lead to the old
 			// wizard.
-			bool bCanSwitch2OldWizardPick = Globals.Options.WizardsSwitching == EWizardsSwitching.Disabled;
+			bool bContactFoldersOnly = Globals.Options.WizardsSwitching == EWizardsSwitching.Disabled;
 			bool bCanSwitch2OldWizardWelcome = pbCanSwitch2OldWizardWelcome.HasValue ? pbCanSwitch2OldWizardWelcome.Value : Globals.Options.WizardsSwitching == EWizardsSwitching.OnPickFolder;
 			try
 			{
 				//                                                                     pftrHideMail         pftrNoPublicFolder+pftrOpenSubFolder
-				oFolder = Globals.PickFolder(Wizard.fp.RdoSession, Wizard.fp.oFolder, m_wizard.Handle, ((EPickFolderFlags)6356736) | (bCanSwitch2OldWizardPick ? ((EPickFolderFlags)4) : ((EPickFolderFlags)255)));
+				oFolder = Globals.PickFolder(Wizard.fp.RdoSession, Wizard.fp.oFolder, m_wizard.Handle, ((EPickFolderFlags)6356736) | (bContactFoldersOnly ? EPickFolderFlags.pffAllowContacts : ((EPickFolderFlags)255)));
 				if (oFolder == null)
 					return false;
 
-				if (bCanSwitch2OldWizardPick &&
+				if (bContactFoldersOnly &&
 					!Globals.IsContactFolder(oFolder))
 				{
 					Globals.ReleaseCOM(oFolder);

@@ -232,7 +232,7 @@ namespace DuplicateRemover
 			page.Visible = true;
 			page.BringToFront();
 
-			ButtonBase btnBackUsed = m_bVistaStyle ? (ButtonBase)btnBackVista : btnBack;
+			ButtonBase btnBackUsed = m_bVistaStyle ? btnBackVista : btnBack;
 			btnBackUsed.Enabled = m_stkHistory.Count > 0;
 			btnBackUsed.Visible = m_stkHistory.Count > 0 || (m_bVistaStyle && m_bBackVistaForceVisible);
 
@@ -247,7 +247,7 @@ namespace DuplicateRemover
 		{
 			switch (eBtn)
 			{
-				case EWizardButton.wbBack: return m_bVistaStyle ? (ButtonBase)btnBackVista : btnBack;
+				case EWizardButton.wbBack: return m_bVistaStyle ? btnBackVista : btnBack;
 				case EWizardButton.wbBackClassic: return btnBack;
 				case EWizardButton.wbBackVista: return btnBackVista;
 				case EWizardButton.wbNext: return btnNext;
@@ -318,7 +318,7 @@ namespace DuplicateRemover
 					Close();
 					break;
 				case EWizardButton.wbHelp:
-					((CLib4Team)Globals.Lib).ShowContextHelp("Remove_Duplicates_with_Duplicate_Remover.htm");
+					Globals.Lib.ShowContextHelp("Remove_Duplicates_with_Duplicate_Remover.htm");
 					break;
 				case EWizardButton.wbActivate:
 					Globals.Lib.Activate();
