@@ -193,7 +193,7 @@ partial class FormEditJunks : CtlWizardBase
 		}
 
 		lblTop.Text = "";
-		// Activate is shown only while GetRest() is nonzero. After activating, line 303 checks
+		// Activate is shown only while GetRest() is nonzero. After activating, OnWizardButtonClick checks
 		// this again and redoes the layout.
 		GetWizardButton(EWizardButton.wbActivate).Visible = Globals.Lib.GetRest() != 0;
 		GetWizardButton(EWizardButton.wbBackClassic).Text = "";
@@ -327,7 +327,7 @@ partial class FormEditJunks : CtlWizardBase
 											  mnuDebugBackupFolder.Visible = false;
 											  mnuDebug.Show(WinApi.GetCursorPos());
 											}break;
-				case EWizardButton.wbHelp: ((JaldaRel.Licensing.Wrapper.CLib4Team)(Globals.Lib)).ShowContextHelp("Clean_up_Junk_Contacts_with_Duplicate_Remover.htm"); break;
+				case EWizardButton.wbHelp: Globals.Lib.ShowContextHelp("Clean_up_Junk_Contacts_with_Duplicate_Remover.htm"); break;
 				case EWizardButton.wbNext: OnOK(); break;
 				case EWizardButton.wbActivate: Globals.Lib.Activate(); GetWizardButton(EWizardButton.wbActivate).Visible = (Globals.Lib.GetRest()!=0); UpdateLayout(); break; 
 			}//end of switch
@@ -391,7 +391,7 @@ partial class FormEditJunks : CtlWizardBase
 		{
 			bool bCheckedChanges = lvJunks.HasCheckedChanges();
 			bool bEditedChanges = lvJunks.HasEditedChanges();
-			List<JunkContact> lstJunksForHBackup = null;
+			List<JunkContact> lstEditedJunks = null;
 
 			// While GetRest() is nonzero, editing offers the full version. Edits are then applied
 			// with false and are not saved below.
@@ -399,16 +399,16 @@ partial class FormEditJunks : CtlWizardBase
 				CForms.ShowBuyFullVersion(BuyOnlineUtmSource, BuyOnlineUtmMedium, false, false);
 
 			if(bCheckedChanges || bEditedChanges) 
-				lstJunksForHBackup = lvJunks.ApplyChanges(Globals.Lib.GetRest() == 0);
+				lstEditedJunks = lvJunks.ApplyChanges(Globals.Lib.GetRest() == 0);
 
 			// Edited contacts are saved only when GetRest() is 0.
 			if(bEditedChanges && Globals.Lib.GetRest() == 0)
 			{//save edited junks
-				Globals.Log.Assert(!lvJunks.ReadOnly && lstJunksForHBackup != null, MODULENAME + ".ApplyAndSaveDirty", "254");
+				Globals.Log.Assert(!lvJunks.ReadOnly && lstEditedJunks != null, MODULENAME + ".ApplyAndSaveDirty", "254");
 
 				FormMsgbox.ShowEditedJunksNote(false);
 
-				m_lstJunksToSave = lstJunksForHBackup;
+				m_lstJunksToSave = lstEditedJunks;
 				m_frmSaveProgress = new FormCustomProgress(this, -1);
 				m_frmSaveProgress.Run += new EventHandler(m_frmSaveProgress_OnRun);
 				// ShowDialog blocks until the progress window closes. Its Run handler does the
@@ -417,7 +417,7 @@ partial class FormEditJunks : CtlWizardBase
 				m_frmSaveProgress.Dispose();
 				m_frmSaveProgress = null;
 			}//end if
-			bOK = (lstJunksForHBackup == null || !lstJunksForHBackup.Exists(jc => jc.Dirty));	//a junk that failed to save stays dirty
+			bOK = (lstEditedJunks == null || !lstEditedJunks.Exists(jc => jc.Dirty));	//a junk that failed to save stays dirty
 		} catch(Exception xc){
 			Globals.Log.Error(MODULENAME + ".ApplyAndSaveDirty", xc);
 		}

@@ -708,7 +708,7 @@ namespace DuplicateRemover
                         break;
 
                     case EWizardButton.wbHelp:
-                        ((CLib4Team)Globals.Lib).ShowContextHelp("Remove_Duplicates_with_Duplicate_Remover.htm");
+                        Globals.Lib.ShowContextHelp("Remove_Duplicates_with_Duplicate_Remover.htm");
                         break;
 
                     case EWizardButton.wbActivate:

@@ -39,13 +39,13 @@ namespace DuplicateRemover
 				Globals.Log.Info3(dbgMODULENAME + ".panSplit_Panel1_SizeChanged", "->" + szPanel1.ToString());
 				// Width mirrors the preview margin: the gap left of lblPreview and 3 px are taken
 				// off the right side.
-				int ndxWidth = szPanel1.Width - lblOriginal.Left - 3 - lblPreview.Left;
+				int nWidth = szPanel1.Width - lblOriginal.Left - 3 - lblPreview.Left;
                 // AutoEllipsis is turned off while the width changes, then back on, so the
                 // ellipsis is recomputed for the new width.
                 lblOriginal.AutoEllipsis = false;
-				lblOriginal.Width = ndxWidth;
+				lblOriginal.Width = nWidth;
                 lblOriginal.AutoEllipsis = true;
-				lbContacts.Size = new Size(ndxWidth, szPanel1.Height - lbContacts.Top - 13);
+				lbContacts.Size = new Size(nWidth, szPanel1.Height - lbContacts.Top - 13);
 				lbContacts.Invalidate();
 				m_szPanel1Last = szPanel1;
 			}
@@ -124,7 +124,7 @@ namespace DuplicateRemover
 				{
 					case EWizardButton.wbCancel: Close(false); break;
 					case EWizardButton.wbDebug: mnuDebug_Show(); break;
-					case EWizardButton.wbHelp: ((CLib4Team)Globals.Lib).ShowContextHelp("Merge_Similar_contatcs_with_Duplicate_Remover.htm"); break;
+					case EWizardButton.wbHelp: Globals.Lib.ShowContextHelp("Merge_Similar_contatcs_with_Duplicate_Remover.htm"); break;
 					case EWizardButton.wbNext: SkipGroup(); break;
 					case EWizardButton.wbActivate:
 						Globals.Lib.Activate();
@@ -271,18 +271,18 @@ namespace DuplicateRemover
 			try
 			{
 				PreviewContactList lstMerged = m_lstContacts.GetMergeOrderList();
-				PreviewContact oPrev = lstMerged[0].Clone();
-				TSimilarContactsMergeOptions nOptions = new TSimilarContactsMergeOptions();
+				PreviewContact oPreview = lstMerged[0].Clone();
+				TSimilarContactsMergeOptions oOptions = new TSimilarContactsMergeOptions();
 				Globals.Log.Assert(lstMerged.OriginalIndex == 0, dbgMODULENAME + ".ctlPreview_Refresh", "Original != null");
 				for (int ndx = 1; ndx < lstMerged.Count; ndx++)
 				{
-					EMergeItemsResult nResult = MergeDR.MergeSimilarsPreview(oPrev, lstMerged[ndx], nOptions);
+					EMergeItemsResult nResult = MergeDR.MergeSimilarsPreview(oPreview, lstMerged[ndx], oOptions);
 					if (nResult != EMergeItemsResult.mirOK && nResult != EMergeItemsResult.mirNone) Globals.Log.Error(dbgMODULENAME + ".ctlPreview_Refresh", 0, "MergeContactsPreview return " + nResult.ToString());
 				}
 				// Similarity reason text is cleared so the merged preview does not show it.
-				oPrev.SimilarReasonLog = "";
-				oPrev.SimilarReasonFields = "";
-				ctlPreview.PreviewContact = oPrev;
+				oPreview.SimilarReasonLog = "";
+				oPreview.SimilarReasonFields = "";
+				ctlPreview.PreviewContact = oPreview;
 			}
 			catch (Exception ex)
 			{
