@@ -179,7 +179,7 @@ namespace DuplicateRemover
             if (!m_bFormIsLoading) {
                 // The enum value comes from CboItem.Value, not from the index, so the display
                 // order can change freely.
-                Globals.Options.WizardsSwitching = (EWizardsSwitching)(int)((CboItem)cboWizardsSwitching.SelectedItem).Value;
+                Globals.Options.WizardsSwitching = (EWizardsSwitching)((CboItem)cboWizardsSwitching.SelectedItem).Value;
             }
         }
         //_____________________________________
@@ -228,13 +228,13 @@ namespace DuplicateRemover
                 CForms.ShowBuyFullVersion(EBuyOnlineUtmSource._1stwizardstep, EBuyOnlineUtmMedium._1stwizardstep_button, true, true);
                 break;
             case "FormMergeWarning":
-                var f11 = new FormMergeWarning();
-                f11.ShowDialog(this);
+                var frmMergeWarning = new FormMergeWarning();
+                frmMergeWarning.ShowDialog(this);
                 break;
             case "FormContactBase":
-                var f10 = new FormContactBase(m_Bases.db, 30);
-                f10.m_bDebugShowForm = true;
-                f10.ShowDialog(this);
+                var frmContactBase = new FormContactBase(m_Bases.db, 30);
+                frmContactBase.m_bDebugShowForm = true;
+                frmContactBase.ShowDialog(this);
                 break;
 
             case "FormEditJunks (ReadOnly, Wizard1)": {
@@ -332,8 +332,8 @@ namespace DuplicateRemover
                 }
                 // The rectangle passes this dialog's bounds, so the preview form can place itself
                 // relative to it.
-                var f7 = new FormMergeSimilars(new Rectangle(this.Location, this.Size));
-                f7.ShowDialog(this);
+                var frmMergeSimilars = new FormMergeSimilars(new Rectangle(this.Location, this.Size));
+                frmMergeSimilars.ShowDialog(this);
                 Wizard.fp.RdoSession= null;
                 Wizard.fp.Bases     = null;
                 break;
@@ -400,11 +400,11 @@ namespace DuplicateRemover
                                      | PickFolder4Team.EPickFolderFlags.pffRestrictDistLists;
                 // Both start as null so that the releases below run on every path, including after
                 // an exception.
-                RDOFolder oInbox        = null;
+                RDOFolder oContacts     = null;
                 RDOFolder oCurrentFolder= null;
                 try {
-                    oInbox  = m_rdoSession.GetDefaultFolder(rdoDefaultFolders.olFolderContacts);
-                    oCurrentFolder = Globals.PickFolder(m_rdoSession, oInbox, this.Handle, ePickFolderFlags);
+                    oContacts = m_rdoSession.GetDefaultFolder(rdoDefaultFolders.olFolderContacts);
+                    oCurrentFolder = Globals.PickFolder(m_rdoSession, oContacts, this.Handle, ePickFolderFlags);
                     if (oCurrentFolder != null) {
                         System.Windows.Forms.MessageBox.Show(Globals.GetFolderPath(oCurrentFolder));
                     }
@@ -412,7 +412,7 @@ namespace DuplicateRemover
                     System.Windows.Forms.MessageBox.Show(ex.ToString(), "Error");
                 }
                 // ReleaseCOM runs for both objects even when PickFolder threw or returned null.
-                Globals.ReleaseCOM(oInbox,         bHard:true);
+                Globals.ReleaseCOM(oContacts,      bHard:true);
                 Globals.ReleaseCOM(oCurrentFolder, bHard:true);
                 break;
             }
@@ -458,9 +458,9 @@ namespace DuplicateRemover
             if (!m_bFormIsLoading) {
                 // The folder notice appears only on the switch from off to any dump mode, not when
                 // changing between dump modes.
-                bool bDumprOff = Globals.Lang.DumpFormMode == CLang.EDumpForm.dumpNull;
+                bool bDumpWasOff = Globals.Lang.DumpFormMode == CLang.EDumpForm.dumpNull;
                 Globals.Lang.DumpFormMode = (CLang.EDumpForm)cboDumpForm.SelectedIndex;
-                if (bDumprOff && Globals.Lang.DumpFormMode != CLang.EDumpForm.dumpNull) {
+                if (bDumpWasOff && Globals.Lang.DumpFormMode != CLang.EDumpForm.dumpNull) {
                     System.Windows.Forms.MessageBox.Show("The forms will be dumped when they will appear.\nTo folder = "+Globals.LogFolder, "Debug");
                 }
             }
