@@ -436,7 +436,7 @@ namespace Redemption
 		{
 			cls = cls ?? "";
 			Func<string, bool> isA = c => cls.Equals(c, StringComparison.OrdinalIgnoreCase) || cls.StartsWith(c + ".", StringComparison.OrdinalIgnoreCase);
-			return isA("IPM.Contact") ? new RDOContactItem() : isA("IPM.DistList") ? new RDODistListItem() : isA("IPM.Appointment") ? new RDOAppointmentItem() : isA("IPM.Task") ? new RDOTaskItem() : isA("IPM.Activity") ? (RDOMail)new RDOJournalItem() : new RDOMail();
+			return isA("IPM.Contact") ? new RDOContactItem() : isA("IPM.DistList") ? new RDODistListItem() : isA("IPM.Appointment") ? new RDOAppointmentItem() : isA("IPM.Task") ? new RDOTaskItem() : isA("IPM.Activity") ? new RDOJournalItem() : new RDOMail();
 		}
 		internal static RDOMail Open(PItem i)
 		{
@@ -491,7 +491,7 @@ namespace Redemption
 			if (m_src == null) return;
 			CheckStored();
 			var del = m_folder.Store.Special(rdoDefaultFolders.olFolderDeletedItems);
-			if (PConv.Has(DeleteFlags) && Convert.ToInt32(DeleteFlags) == 1 && del != null && del != m_folder) { Move_(del); return; }
+			if (PConv.Has(DeleteFlags) && Convert.ToInt32(DeleteFlags) == (int)redDeleteFlags.dfMoveToDeletedItems && del != null && del != m_folder) { Move_(del); return; }
 			m_folder.Items.Remove(m_src); m_src.Folder = null;
 			Profile.Write();
 		}

@@ -11,7 +11,7 @@ namespace DuplicateRemover
 	/// </summary>
 	internal static class ECtlFolderType
 	{
-		public const int ItemType = 2;
+		public const int ItemType = (int)Redemption.rdoItemType.olContactItem;
 	}
 
 	/// <summary>
