@@ -153,7 +153,7 @@ namespace DuplicateRemover
 				return;
 			try
 			{
-				List<JunkContact> lst = peType.HasValue ? Wizard.fp.oFoundJunks.Restrict(peType.Value) : Wizard.fp.oFoundJunks.RestrictUprocessed();
+				List<JunkContact> lst = peType.HasValue ? Wizard.fp.oFoundJunks.Restrict(peType.Value) : Wizard.fp.oFoundJunks.RestrictUnprocessed();
 				// The editor's auto-fill reads the contact base of the folder's store: index it once (kept in the bases file).
 				if (Wizard.fp.Bases != null && Wizard.fp.oFolder != null)
 				{

@@ -447,7 +447,7 @@ namespace DuplicateRemover
 		private void mnuDebug_Show(bool bCenterOnDebugBtn)
 		{
 			mnuDebugDeleteDuplicates.Checked = !Wizard.fp.Debug_bLeaveDuplicates;
-			mnuDebugSkipDismissed.Checked = !Wizard.fp.Debug_bDontSkipDimissed;
+			mnuDebugSkipDismissed.Checked = !Wizard.fp.Debug_bDontSkipDismissed;
 
 			// The two licence items are mutually exclusive checks. They are enabled only when
 			// GetRest(true) returns zero.
@@ -500,7 +500,7 @@ namespace DuplicateRemover
 		}
 		private void mnuDebugSkipDismissed_Click(object sender, EventArgs e)
 		{
-			Wizard.fp.Debug_bDontSkipDimissed = !mnuDebugSkipDismissed.Checked;
+			Wizard.fp.Debug_bDontSkipDismissed = !mnuDebugSkipDismissed.Checked;
 		}
 		private void mnuDebugSimulateTV_Click(object sender, EventArgs e)
 		{

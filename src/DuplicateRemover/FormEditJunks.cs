@@ -36,7 +36,7 @@ internal class JunkContacts
 	}
 
 	// Makes copies
-	public List<JunkContact> RestrictUprocessed()
+	public List<JunkContact> RestrictUnprocessed()
 	{
 		List<JunkContact> lst = new List<JunkContact>();
 		// Returns a new list holding only entries not yet processed. The list is empty if none

@@ -215,7 +215,7 @@ namespace DuplicateRemover
 				public string ActiveExplorer_FolderStoreID = "";
 
 				public bool Debug_bLeaveDuplicates;
-				public bool Debug_bDontSkipDimissed;
+				public bool Debug_bDontSkipDismissed;
 				public bool Welcome_bShowDebugMenu;
 
 				/// <summary>True when wndOwner is set and still an open window.</summary>

@@ -57,7 +57,7 @@ namespace DuplicateRemover
 						CFoundGroups groups = new CFoundGroups();
 						groups.Reload(Globals.CompareLib, true, m_profile.ItemType);
 						int cDismissedGroups = 0, cDismissedDuplicates = 0;
-						if (!fp.Debug_bDontSkipDimissed)
+						if (!fp.Debug_bDontSkipDismissed)
 							groups.RegLoadDismissedState(out cDismissedGroups, out cDismissedDuplicates);
 						fp.oFoundGroups = groups;
 						fp.Stats.Originals = groups.Count - cDismissedGroups;

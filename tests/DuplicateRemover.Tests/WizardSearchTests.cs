@@ -286,7 +286,7 @@ namespace DuplicateRemover.Tests
 			Assert.Equal(3, Wizard.fp.Stats.Duplicates);
 			Assert.Equal(EFoundItemResult.Dismissed, Wizard.fp.oFoundGroups.GetGroup(sJohn).GetGroupResult());
 			Assert.False(Wizard.fp.oFoundGroups.GetGroup(sJohn).IsSelectable4Processing);
-			Wizard.fp = new Wizard.TFP { RdoSession = m_s, Debug_bDontSkipDimissed = true };
+			Wizard.fp = new Wizard.TFP { RdoSession = m_s, Debug_bDontSkipDismissed = true };
 			Assert.True(Wizard.DR.Init(Globals.ProfileTemplates.CreateFolderProfile(f)));
 			Assert.True(Wizard.DR.Search(null));
 			Assert.Equal(5, Wizard.fp.Stats.Duplicates);
