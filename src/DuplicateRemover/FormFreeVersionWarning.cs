@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using DuplicateRemover.Properties;
-using Kernel;
 
 namespace DuplicateRemover
 {

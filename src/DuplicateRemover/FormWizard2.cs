@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Combo;
-using Combo.Repository;
 using System.Drawing;
 
 #if !NONETFW
