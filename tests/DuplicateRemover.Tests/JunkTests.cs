@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Redemption;
 using Xunit;
+using static DuplicateRemover.Tests.TestEnv;
 
 namespace DuplicateRemover.Tests
 {
@@ -52,8 +53,6 @@ namespace DuplicateRemover.Tests
 		string Key() { return m_w.CurrentPage == null ? null : m_w.CurrentPage.Key; }
 
 		void Click(EWizardButton b) { ((Button)m_w.GetWizardButton(b)).PerformClick(); }
-
-		static T Find<T>(Control c, string sName) where T : Control { return (T)c.Controls.Find(sName, true).Single(); }
 
 		/// <summary>Runs act once a form of type T is shown (modal dialogs open inside the caller's click).</summary>
 		void When<T>(Action<T> act) where T : Form

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Redemption;
 using Xunit;
+using static DuplicateRemover.Tests.TestEnv;
 
 namespace DuplicateRemover.Tests
 {
@@ -64,23 +65,6 @@ namespace DuplicateRemover.Tests
 			Assert.True(TestEnv.Pump(() => (w = Application.OpenForms.OfType<FormWizard>().FirstOrDefault(f => f.Visible && f.CurrentPage is T)) != null),
 				typeof(T).Name + " not reached");
 			return w;
-		}
-
-		static void Click(CtlWizardBase w, EWizardButton eBtn)
-		{
-			Button btn = (Button)w.GetWizardButton(eBtn);
-			Assert.True(btn.Visible && btn.Enabled, eBtn + " is not clickable");
-			btn.PerformClick();
-		}
-
-		static T Find<T>(Control parent, string sName) where T : Control
-		{
-			return (T)parent.Controls.Find(sName, true).Single();
-		}
-
-		static string Stat(CtlWizardPageBase page, string sName)
-		{
-			return Find<Label>(page, "lblStat_" + sName + "_count").Text;
 		}
 
 

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Redemption;
 using Xunit;
+using static DuplicateRemover.Tests.TestEnv;
 
 namespace DuplicateRemover.Tests
 {
@@ -362,8 +363,5 @@ namespace DuplicateRemover.Tests
 				Assert.Equal(0, lb.TopIndex);
 			});
 		}
-
-		static T Find<T>(Control parent, string sName) where T : Control { return (T)parent.Controls.Find(sName, true).Single(); }
-		static string Stat(CtlWizardPageBase page, string sName) { return Find<Label>(page, "lblStat_" + sName + "_count").Text; }
 	}
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Redemption;
 using Xunit;
+using static DuplicateRemover.Tests.TestEnv;
 
 namespace DuplicateRemover.Tests
 {
@@ -50,15 +51,6 @@ namespace DuplicateRemover.Tests
 		//*** helpers
 
 		static string Hex(string s) { return ID.Substring(0, ID.Length - 2) + s; }
-
-		static T Find<T>(Control c, string sName) where T : Control { return (T)c.Controls.Find(sName, true).Single(); }
-
-		static void Click(CtlWizardBase w, EWizardButton b)
-		{
-			Button btn = (Button)w.GetWizardButton(b);
-			Assert.True(btn.Visible && btn.Enabled, b + " is not clickable");
-			btn.PerformClick();
-		}
 
 		/// <summary>Runs act on the first visible form that matches, once it opens (modal dialogs open inside a click).</summary>
 		void When(Func<Form, bool> match, Action<Form> act)

@@ -99,6 +99,26 @@ namespace DuplicateRemover.Tests
 			t.Start();
 		}
 
+		/// <summary>The one control below parent with this name.</summary>
+		public static T Find<T>(Control parent, string sName) where T : Control
+		{
+			return (T)parent.Controls.Find(sName, true).Single();
+		}
+
+		/// <summary>Clicks a wizard button, as a user can only when it is shown and enabled.</summary>
+		public static void Click(CtlWizardBase w, EWizardButton eBtn)
+		{
+			Button btn = (Button)w.GetWizardButton(eBtn);
+			Assert.True(btn.Visible && btn.Enabled, eBtn + " is not clickable");
+			btn.PerformClick();
+		}
+
+		/// <summary>The count shown on a results page's stat line.</summary>
+		public static string Stat(CtlWizardPageBase page, string sName)
+		{
+			return Find<Label>(page, "lblStat_" + sName + "_count").Text;
+		}
+
 		/// <summary>All controls below c, depth first.</summary>
 		public static IEnumerable<Control> Descendants(Control c)
 		{

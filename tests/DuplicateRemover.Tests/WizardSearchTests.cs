@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Redemption;
 using Xunit;
+using static DuplicateRemover.Tests.TestEnv;
 
 namespace DuplicateRemover.Tests
 {
@@ -48,27 +49,10 @@ namespace DuplicateRemover.Tests
 			return w;
 		}
 
-		static void Click(FormWizard2 w, EWizardButton eBtn)
-		{
-			Button btn = (Button)w.GetWizardButton(eBtn);
-			Assert.True(btn.Visible && btn.Enabled, eBtn + " is not clickable");
-			btn.PerformClick();
-		}
-
 		static T WaitPage<T>(FormWizard2 w) where T : CtlWizardPageBase
 		{
 			Assert.True(TestEnv.Pump(() => w.CurrentPage is T), "page " + typeof(T).Name + " not reached, on " + w.CurrentPage);
 			return (T)w.CurrentPage;
-		}
-
-		static T Find<T>(Control parent, string sName) where T : Control
-		{
-			return (T)parent.Controls.Find(sName, true).Single();
-		}
-
-		static string Stat(CtlWizardPageBase page, string sName)
-		{
-			return Find<Label>(page, "lblStat_" + sName + "_count").Text;
 		}
 
 		/// <summary>Welcome -> Next -> results page (the search).</summary>
